@@ -1,0 +1,10 @@
+namespace Zaltavan.School.Approvals;
+
+/// <summary>
+/// Read model pairing a record with the approver entry it belongs to.
+/// </summary>
+public class ApprovalRecordWithNavigationProperties
+{
+    public ApprovalRecord ApprovalRecord { get; set; }
+    public Approver Approver { get; set; }
+}
