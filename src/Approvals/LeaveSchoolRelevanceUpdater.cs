@@ -3,7 +3,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Zaltavan.School.Bunks;
-using Zaltavan.School.Commons;
 using Zaltavan.School.Rooms;
 using Zaltavan.School.Students;
 using Volo.Abp.DependencyInjection;

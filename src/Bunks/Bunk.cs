@@ -14,6 +14,9 @@ namespace Zaltavan.School.Bunks;
 public class Bunk : AuditedEntity<Guid>, IMultiTenant
 {
     public virtual Guid? TenantId { get; set; }
+    /// <summary>
+    /// Number has the form room name, underscore, bunk name, as built by the manager.
+    /// </summary>
     public virtual string Number { get; set; }
     public virtual string Name { get; set; }
     public virtual string Description { get; set; }

@@ -18,10 +18,12 @@ namespace Zaltavan.School.Bunks;
 public class BunkManager : DomainService, IBunkManager
 {
     private readonly IBunkRepository _bunkRepository;
+    private readonly IRoomRepository _roomRepository;
 
-    public BunkManager(IBunkRepository bunkRepository)
+    public BunkManager(IBunkRepository bunkRepository, IRoomRepository roomRepository)
     {
         _bunkRepository = bunkRepository;
+        _roomRepository = roomRepository;
     }
 
     [UnitOfWork]
@@ -55,138 +57,68 @@ public class BunkManager : DomainService, IBunkManager
     }
 
     /// <summary>
-    /// Builds a bed number from the room name and position, for example room "301" with index 3
-    /// gives "301-B2".
+    /// Example: room "A101" with index 3 gives "A101_03床".
     /// </summary>
     public virtual string GetNewSerialNumber(string roomName, int index)
     {
-        string room = roomName;
-        string serialName = string.Empty;
-        // Only indexes 0 to 9 get distinct labels; any other index, negative included, gives "X",
-        // so larger rooms get duplicate numbers.
-        switch (index)
-        {
-            case 0:
-                serialName = "A1";
-                break;
-            case 1:
-                serialName = "A2";
-                break;
-            case 2:
-                serialName = "B1";
-                break;
-            case 3:
-                serialName = "B2";
-                break;
-            case 4:
-                serialName = "C1";
-                break;
-            case 5:
-                serialName = "C2";
-                break;
-            case 6:
-                serialName = "D1";
-                break;
-            case 7:
-                serialName = "D2";
-                break;
-            case 8:
-                serialName = "E1";
-                break;
-            case 9:
-                serialName = "E2";
-                break;
-            default:
-                serialName = "X";
-                break;
-        }
-        return room + "-" + serialName;
+        return $"{roomName}_{GetBunkSerialName(index)}";
     }
 
     /// <summary>
-    /// Same labels as GetNewSerialNumber without the room prefix; index 4 gives "C1".
+    /// Pads to two digits: 3 becomes "03床" and 12 becomes "12床"; 100 or more is not padded.
     /// </summary>
     public virtual string GetBunkSerialName(int index)
     {
-        string serialName = string.Empty;
-        switch (index)
-        {
-            case 0:
-                serialName = "A1";
-                break;
-            case 1:
-                serialName = "A2";
-                break;
-            case 2:
-                serialName = "B1";
-                break;
-            case 3:
-                serialName = "B2";
-                break;
-            case 4:
-                serialName = "C1";
-                break;
-            case 5:
-                serialName = "C2";
-                break;
-            case 6:
-                serialName = "D1";
-                break;
-            case 7:
-                serialName = "D2";
-                break;
-            case 8:
-                serialName = "E1";
-                break;
-            case 9:
-                serialName = "E2";
-                break;
-            default:
-                serialName = "X";
-                break;
-        }
-        return serialName;
+        return $"{index.ToString("D2")}床";
     }
 
+    /// <summary>
+    /// Only checks that the room prefix names a room (Room.Name); it does not look for the bunk
+    /// itself. Room names may contain underscores: "B_2_01床" gives room "B_2".
+    /// </summary>
     [UnitOfWork]
     public virtual async Task<bool> IsExistingSerialNumberAsync(Guid? tenantId, string number)
     {
+        var numbers = number.Split('_', StringSplitOptions.RemoveEmptyEntries);
+        if (numbers.Length <= 1)
+        {
+            return false;
+        }
+        var roomName = string.Join('_', numbers.Take(numbers.Length - 1));
         using (CurrentTenant.Change(tenantId))
         {
-            var queryable = (await _bunkRepository.GetQueryableAsync()).Where(b => b.Number == number);
-            if (await AsyncExecuter.CountAsync(queryable) > 0)
-            {
-                return true;
-            }
-            return false;
+            var queryable = (await _roomRepository.GetQueryableAsync()).Where(r => r.Name == roomName);
+            return await AsyncExecuter.CountAsync(queryable) > 0;
         }
     }
 
+    /// <summary>
+    /// Creates count bunks numbered from 1, each saved as soon as it is built so the next
+    /// duplicate check sees it. A duplicate throws partway through.
+    /// </summary>
     [UnitOfWork]
     public virtual async Task BatchCreateBunksAsync(Guid? tenantId, string roomName, Guid roomId, int count)
     {
-        // Nothing here checks for beds already in the room, so calling this twice duplicates
-        // numbers.
         using (CurrentTenant.Change(tenantId))
         {
-            List<Bunk> bunks = new List<Bunk>();
-            for (int i = 0; i < count; i++)
+            for (int i = 1; i <= count; i++)
             {
+                var number = GetNewSerialNumber(roomName, i);
+                if (await IsExistingAsync(tenantId, number, GetBunkSerialName(i), roomId))
+                {
+                    throw new BusinessException(SchoolErrorCodes.ExistsInSameTenant);
+                }
                 var bunk = new Bunk(
                     GuidGenerator.Create(),
-                    number: GetNewSerialNumber(roomName, i),
+                    number: number,
                     name: GetBunkSerialName(i),
-                    description: GetNewSerialNumber(roomName, i),
-                    state: BunkStatus.Normal
+                    description: null,
+                    state: BunkStatus.NotAssigned
                 );
-                // Set explicitly so the rows carry the target tenant whatever the ambient tenant
-                // was.
                 bunk.TenantId = tenantId;
                 bunk.RoomId = roomId;
-                bunks.Add(bunk);
+                await _bunkRepository.InsertAsync(bunk, autoSave: true);
             }
-            // autoSave writes at once so the rows exist before the unit of work completes.
-            await _bunkRepository.InsertManyAsync(bunks, autoSave: true);
         }
     }
 }

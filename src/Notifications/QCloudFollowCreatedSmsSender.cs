@@ -15,6 +15,7 @@ using Volo.Abp.Settings;
 using Volo.Abp.Sms;
 using Zaltavan.School.Contacts;
 using Zaltavan.School.Localization;
+using Zaltavan.School.Settings;
 using Zaltavan.School.Students;
 using Volo.Abp.Uow;
 

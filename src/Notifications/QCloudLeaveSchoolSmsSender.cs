@@ -8,6 +8,7 @@ using Volo.CmsKit.Newsletters;
 using Volo.CmsKit;
 using Microsoft.Extensions.Localization;
 using Zaltavan.School.Localization;
+using Zaltavan.School.Settings;
 using Volo.Abp.PermissionManagement.Identity;
 using Volo.Abp.Data;
 using EasyAbp.Abp.TencentCloud.Common;

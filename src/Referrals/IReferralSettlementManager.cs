@@ -2,13 +2,15 @@ using JetBrains.Annotations;
 using System;
 using System.Threading.Tasks;
 using Volo.Abp;
+using Volo.Abp.DependencyInjection;
+using Volo.Abp.Domain.Services;
 
 namespace Zaltavan.School.Referrals;
 
 /// <summary>
 /// Domain operations for settlement numbers and settled totals, each run in the given tenant.
 /// </summary>
-public interface IReferralSettlementManager
+public interface IReferralSettlementManager : IDomainService, ITransientDependency
 {
     /// <summary>
     /// Query the new Referral Settlement number. 

@@ -1,7 +1,9 @@
+using JetBrains.Annotations;
 using System;
 using Volo.Abp;
 using Volo.Abp.Domain.Entities.Auditing;
 using Volo.Abp.MultiTenancy;
+using Zaltavan.School.Students;
 
 namespace Zaltavan.School.Referrals;
 
@@ -46,9 +48,10 @@ public class Referral : AuditedEntity<Guid>,IMultiTenant
     public virtual double Proportion { get; set; }
 
     /// <summary>
-    /// 奖励积分
+    /// Percentage of BasicAmount that may be settled; for example, BasicAmount 1000 with Point 15
+    /// allows a maximum settlement of 150.
     /// </summary>
-    public virtual double Point { get; set; }
+    public virtual float Point { get; set; }
 
     /// <summary>
     /// 基本提成金额
@@ -70,8 +73,17 @@ public class Referral : AuditedEntity<Guid>,IMultiTenant
     /// </summary>
     public virtual ReferralType ReferralType { get; set; }
 
+    public virtual string Title { get; set; }
+    public virtual string Note { get; set; }
+    public virtual string ReferralNumber { get; set; }
+    public virtual ReferralState ReferralState { get; set; }
+    public virtual PaymentStatus PaymentState { get; set; }
+    public virtual DateTime ReferralDate { get; set; }
+    public virtual Guid? CreatorUserId { get; set; }
+
     /// <summary>
-    /// 结算状态
+    /// 结算状态. Closed is left untouched by the settlement event handlers; they only switch between
+    /// SettlementInProgress and SettledInFull while it is not Closed.
     /// </summary>
     public virtual SettlementStatus SettlementState { get; set; }
 
@@ -80,10 +92,12 @@ public class Referral : AuditedEntity<Guid>,IMultiTenant
     /// stay null unless set afterwards.
     /// </summary>
     public Guid? StudentId { get; set; }
+    public Student Student { get; set; }
 
     public Guid? AppUserId { get; set; }
 
     public Guid? ReferralCategoryId { get; set; }
+    public ReferralCategory ReferralCategory { get; set; }
 
     /// <summary>
     /// Leaves KeyResult and ReferralName null despite their non-nullable types, and runs no checks.
@@ -97,7 +111,7 @@ public class Referral : AuditedEntity<Guid>,IMultiTenant
     /// The progress values, ProgressState, Proportion and Point are stored as given; this
     /// constructor relates none of them to each other.
     /// </summary>
-    public Referral(Guid id, string keyResult, int progressInitialValue, int progressCurrentValue, int progressTargetValue, ProgressStatus progressState, double proportion, double point, decimal basicAmount, string referralName, ReferralType referralType, SettlementStatus settlementState, Guid? referrerId = null)
+    public Referral(Guid id, string keyResult, int progressInitialValue, int progressCurrentValue, int progressTargetValue, ProgressStatus progressState, double proportion, float point, decimal basicAmount, string referralName, ReferralType referralType, SettlementStatus settlementState, Guid? referrerId = null)
     {
         Id = id;
         // keyResult must be non-null and at most 256 characters; referralName gets only the
@@ -117,5 +131,32 @@ public class Referral : AuditedEntity<Guid>,IMultiTenant
         ReferralType = referralType;
         SettlementState = settlementState;
         ReferrerId = referrerId;
+    }
+
+    /// <summary>
+    /// Note and title are capped at ReferralConst.NoteMaxLength and TitleMaxLength.
+    /// </summary>
+    public Referral(
+        Guid id,
+        [CanBeNull] decimal basicAmount,
+        DateTime referralDate,
+        [CanBeNull] float point,
+        [CanBeNull] Guid? studentId,
+        [CanBeNull] string note,
+        [CanBeNull] Guid? appUserId,
+        [CanBeNull] Guid? referralCategoryId,
+        [CanBeNull] ReferralState referralState,
+        [CanBeNull] string title)
+    {
+        Id = id;
+        BasicAmount = basicAmount;
+        ReferralDate = referralDate;
+        Note = Check.Length(note, nameof(note), ReferralConst.NoteMaxLength);
+        Point = point;
+        StudentId = studentId;
+        AppUserId = appUserId;
+        ReferralCategoryId = referralCategoryId;
+        ReferralState = referralState;
+        Title = Check.Length(title, nameof(title), ReferralConst.TitleMaxLength);
     }
 }

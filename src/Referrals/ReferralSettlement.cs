@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using System;
 using System.Collections.Generic;
 using Volo.Abp;
@@ -17,9 +18,11 @@ public class ReferralSettlement : AuditedEntity<Guid>,IMultiTenant
     public virtual Guid? TenantId { get; set; }
 
     /// <summary>
-    /// ReferralId is not a constructor parameter and stays null until assigned.
+    /// The referral this settlement pays; set by the referral-taking constructor.
     /// </summary>
-    public Guid? ReferralId { get; set; }
+    public virtual Guid ReferralId { get; set; }
+    public Referral Referral { get; set; }
+    public virtual Guid? CreatorUserId { get; set; }
 
     /// <summary>
     /// 结算编号
@@ -81,5 +84,18 @@ public class ReferralSettlement : AuditedEntity<Guid>,IMultiTenant
         RefundedAmount = refundedAmount;
         PaymentMethodId = paymentMethodId;
         PaidTime = paidTime;
+    }
+
+    /// <summary>
+    /// Runs no length checks; a null amount is left out of the settled total.
+    /// </summary>
+    public ReferralSettlement(Guid id, [CanBeNull] decimal? settlementAmount, [CanBeNull] string settlementNumber, PaymentStatus paymentState, [CanBeNull] Guid? paymentMethodId, Guid referralId)
+    {
+        Id = id;
+        SettlementAmount = settlementAmount;
+        SettlementNumber = settlementNumber;
+        PaymentState = paymentState;
+        PaymentMethodId = paymentMethodId;
+        ReferralId = referralId;
     }
 }

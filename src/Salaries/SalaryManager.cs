@@ -187,7 +187,7 @@ namespace Zaltavan.School.Salaries
             using (CurrentTenant.Change(tenantId))
             {
                 if (await _salaryRepository.GetCountAsync(
-                    SN: serialNumber) > 0)
+                    serialNumber: serialNumber) > 0)
                     return true;
 
                 return false;

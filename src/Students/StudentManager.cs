@@ -24,7 +24,7 @@ namespace Zaltavan.School.Students
     /// Domain service for student records; every public method switches to the given tenant, except
     /// serial-number generation, which reads under the ambient tenant.
     /// </summary>
-    public class StudentManager : StudentManagerBase
+    public class StudentManager : StudentManagerBase, IStudentManager
     {
         private readonly ITermRepository _termRepository;
         private readonly IGradeRepository _gradeRepository;

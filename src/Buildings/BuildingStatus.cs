@@ -1,0 +1,11 @@
+namespace Zaltavan.School.Buildings;
+
+/// <summary>
+/// 楼宇状态
+/// </summary>
+public enum BuildingStatus
+{
+    Normal,
+    Maintenance,
+    Closed
+}

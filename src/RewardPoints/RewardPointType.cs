@@ -1,0 +1,11 @@
+namespace Zaltavan.School.RewardPoints;
+
+/// <summary>
+/// 积分类型
+/// </summary>
+public enum RewardPointType
+{
+    Standard,
+    Registration,
+    Purchase
+}

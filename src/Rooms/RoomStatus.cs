@@ -1,0 +1,10 @@
+namespace Zaltavan.School.Rooms;
+
+/// <summary>
+/// 房间状态
+/// </summary>
+public enum RoomStatus
+{
+    Vacant,
+    Occupied
+}

@@ -1,0 +1,7 @@
+using Volo.Abp.Modularity;
+
+namespace Zaltavan.School;
+
+public class SchoolDomainSharedModule : AbpModule
+{
+}

@@ -1,0 +1,6 @@
+namespace Zaltavan.School;
+
+public static class SchoolErrorCodes
+{
+    public const string ExistsInSameTenant = "School:ExistsInSameTenant";
+}

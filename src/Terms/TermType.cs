@@ -1,0 +1,11 @@
+namespace Zaltavan.School.Terms;
+
+/// <summary>
+/// 学期类型
+/// </summary>
+public enum TermType
+{
+    Semester,
+    Quarter,
+    Others
+}

@@ -1,0 +1,28 @@
+// Stand-in for ABP's background jobs (Volo.Abp.BackgroundJobs): the job base class and the job name attribute.
+using System;
+using System.Threading.Tasks;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
+
+namespace Volo.Abp.BackgroundJobs;
+
+public abstract class AsyncBackgroundJob<TArgs>
+{
+    public ILogger Logger { get; set; } = NullLogger.Instance;
+
+    public abstract Task ExecuteAsync(TArgs args);
+}
+
+[AttributeUsage(AttributeTargets.Class)]
+public class BackgroundJobNameAttribute : Attribute
+{
+    public string Name { get; }
+
+    public BackgroundJobNameAttribute(string name)
+    {
+        Name = Check.NotNullOrWhiteSpace(name, nameof(name));
+    }
+
+    public static string GetName(Type jobArgsType) =>
+        (GetCustomAttribute(jobArgsType, typeof(BackgroundJobNameAttribute)) as BackgroundJobNameAttribute)?.Name ?? jobArgsType.FullName;
+}

@@ -1,0 +1,39 @@
+// Stand-in for ABP's multi-tenancy (Volo.Abp.MultiTenancy): the current tenant is an ambient
+// value that Change(id) switches for a scope and restores on dispose (null = host).
+using System;
+using System.Threading;
+using Volo.Abp.DependencyInjection;
+
+namespace Volo.Abp.MultiTenancy
+{
+    public interface IMultiTenant { Guid? TenantId { get; } }
+
+    public interface ICurrentTenant
+    {
+        Guid? Id { get; }
+        bool IsAvailable { get; }
+        IDisposable Change(Guid? id, string name = null);
+    }
+
+    public class AbpMultiTenancyOptions { public bool IsEnabled { get; set; } }
+
+    public static class AsyncLocalCurrentTenantAccessor
+    {
+        private static readonly AsyncLocal<Guid?> CurrentValue = new();
+
+        public static Guid? Current { get => CurrentValue.Value; set => CurrentValue.Value = value; }
+    }
+
+    public class CurrentTenant : ICurrentTenant, ISingletonDependency
+    {
+        public Guid? Id => AsyncLocalCurrentTenantAccessor.Current;
+        public bool IsAvailable => Id.HasValue;
+
+        public IDisposable Change(Guid? id, string name = null)
+        {
+            var previous = AsyncLocalCurrentTenantAccessor.Current;
+            AsyncLocalCurrentTenantAccessor.Current = id;
+            return new DisposeAction(() => AsyncLocalCurrentTenantAccessor.Current = previous);
+        }
+    }
+}

@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Npgsql;
+using Volo.Abp;
+using Volo.Abp.MultiTenancy;
+using Volo.Abp.Uow;
+using Xunit;
+
+namespace Zaltavan.School;
+
+/// <summary>
+/// Starts the application from the host module once for the test run, on a test database that is
+/// created fresh, with its own SMS outbox and folders.
+/// </summary>
+public class SchoolFixture : IAsyncLifetime
+{
+    public const string DatabaseName = "zaltavan_school_test";
+
+    public IAbpApplicationWithInternalServiceProvider Application { get; private set; }
+    public IServiceProvider Services => Application.ServiceProvider;
+    public string WorkFolder { get; } = Path.Combine(Path.GetTempPath(), "zaltavan-school-test-" + Guid.NewGuid().ToString("N"));
+    public string OutboxFile => Path.Combine(WorkFolder, "sms-outbox.txt");
+    public IConfiguration Configuration { get; private set; }
+
+    public async Task InitializeAsync()
+    {
+        Directory.CreateDirectory(WorkFolder);
+        var hostConfiguration = Program.BuildConfiguration(AppContext.BaseDirectory);
+        var server = new NpgsqlConnectionStringBuilder(hostConfiguration.GetConnectionString("Default")) { Database = "postgres" };
+        await using (var connection = new NpgsqlConnection(server.ConnectionString))
+        {
+            await connection.OpenAsync();
+            await using var drop = new NpgsqlCommand($"DROP DATABASE IF EXISTS {DatabaseName} WITH (FORCE)", connection);
+            await drop.ExecuteNonQueryAsync();
+        }
+        server.Database = DatabaseName;
+        Configuration = new ConfigurationBuilder()
+            .AddConfiguration(hostConfiguration)
+            .AddInMemoryCollection(new Dictionary<string, string>
+            {
+                ["ConnectionStrings:Default"] = server.ConnectionString,
+                ["Sms:OutboxFile"] = OutboxFile,
+                ["AppFolders:ImagesFolder"] = Path.Combine(WorkFolder, "images"),
+                ["AppFolders:FontsFolder"] = Path.Combine(AppContext.BaseDirectory, "fonts"),
+            })
+            .Build();
+        CopyFolder(Path.Combine(AppContext.BaseDirectory, "images"), Path.Combine(WorkFolder, "images"));
+        Application = await Program.CreateApplicationAsync(Configuration);
+        await Application.InitializeAsync();
+    }
+
+    public async Task DisposeAsync()
+    {
+        await Application.ShutdownAsync();
+        Application.Dispose();
+    }
+
+    public T Get<T>() where T : notnull => Services.GetRequiredService<T>();
+
+    /// <summary>Runs the action inside a new unit of work of the given tenant, as the application layer would.</summary>
+    public async Task WithUnitOfWorkAsync(Guid? tenantId, Func<IServiceProvider, Task> action)
+    {
+        using var scope = Services.CreateScope();
+        using (scope.ServiceProvider.GetRequiredService<ICurrentTenant>().Change(tenantId))
+        using (var uow = scope.ServiceProvider.GetRequiredService<IUnitOfWorkManager>().Begin(requiresNew: true))
+        {
+            await action(scope.ServiceProvider);
+            await uow.CompleteAsync();
+        }
+    }
+
+    public async Task<T> WithUnitOfWorkAsync<T>(Guid? tenantId, Func<IServiceProvider, Task<T>> action)
+    {
+        T result = default!;
+        await WithUnitOfWorkAsync(tenantId, async sp => result = await action(sp));
+        return result;
+    }
+
+    private static void CopyFolder(string from, string to)
+    {
+        if (!Directory.Exists(from)) return;
+        foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            var target = Path.Combine(to, Path.GetRelativePath(from, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(target)!);
+            File.Copy(file, target, true);
+        }
+    }
+}
+
+[CollectionDefinition(Name)]
+public class SchoolCollection : ICollectionFixture<SchoolFixture>
+{
+    public const string Name = "School";
+}
