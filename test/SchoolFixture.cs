@@ -4,7 +4,11 @@ using System.IO;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
 using Npgsql;
+using Quartz;
+using Volo.Abp.BackgroundWorkers.Quartz;
+using Volo.Abp.Quartz;
 using Volo.Abp;
 using Volo.Abp.MultiTenancy;
 using Volo.Abp.Uow;
@@ -18,25 +22,21 @@ namespace Zaltavan.School;
 /// </summary>
 public class SchoolFixture : IAsyncLifetime
 {
-    public const string DatabaseName = "zaltavan_school_test";
+    public string DatabaseName { get; } = "zaltavan_school_test_" + Guid.NewGuid().ToString("N")[..8];
 
     public IAbpApplicationWithInternalServiceProvider Application { get; private set; }
     public IServiceProvider Services => Application.ServiceProvider;
     public string WorkFolder { get; } = Path.Combine(Path.GetTempPath(), "zaltavan-school-test-" + Guid.NewGuid().ToString("N"));
     public string OutboxFile => Path.Combine(WorkFolder, "sms-outbox.txt");
     public IConfiguration Configuration { get; private set; }
+    private string _serverConnectionString;
 
     public async Task InitializeAsync()
     {
         Directory.CreateDirectory(WorkFolder);
         var hostConfiguration = Program.BuildConfiguration(AppContext.BaseDirectory);
         var server = new NpgsqlConnectionStringBuilder(hostConfiguration.GetConnectionString("Default")) { Database = "postgres" };
-        await using (var connection = new NpgsqlConnection(server.ConnectionString))
-        {
-            await connection.OpenAsync();
-            await using var drop = new NpgsqlCommand($"DROP DATABASE IF EXISTS {DatabaseName} WITH (FORCE)", connection);
-            await drop.ExecuteNonQueryAsync();
-        }
+        _serverConnectionString = server.ConnectionString;
         server.Database = DatabaseName;
         Configuration = new ConfigurationBuilder()
             .AddConfiguration(hostConfiguration)
@@ -51,12 +51,21 @@ public class SchoolFixture : IAsyncLifetime
         CopyFolder(Path.Combine(AppContext.BaseDirectory, "images"), Path.Combine(WorkFolder, "images"));
         Application = await Program.CreateApplicationAsync(Configuration);
         await Application.InitializeAsync();
+        // The workers' cron triggers stay paused, so that only a test's own run changes data.
+        foreach (var workerType in Get<IOptions<AbpBackgroundWorkerQuartzOptions>>().Value.WorkerTypes)
+            await Scheduler.PauseTrigger(((QuartzBackgroundWorkerBase)Services.GetRequiredService(workerType)).Trigger.Key);
     }
+
+    public IScheduler Scheduler => Get<QuartzSchedulerHolder>().Scheduler;
 
     public async Task DisposeAsync()
     {
         await Application.ShutdownAsync();
         Application.Dispose();
+        await using var connection = new NpgsqlConnection(_serverConnectionString);
+        await connection.OpenAsync();
+        await using var drop = new NpgsqlCommand($"DROP DATABASE IF EXISTS {DatabaseName} WITH (FORCE)", connection);
+        await drop.ExecuteNonQueryAsync();
     }
 
     public T Get<T>() where T : notnull => Services.GetRequiredService<T>();

@@ -31,5 +31,8 @@ public class StartTests
             Assert.Contains(SchoolConsts.DbTablePrefix + "Students", tables);
             Assert.True(tables.Count > 40);
         });
+        // Both workers are scheduled at start (their cron triggers are paused by the fixture).
+        Assert.True(await _fixture.Scheduler.CheckExists(new Quartz.JobKey("LeaveStateCheckWorker")));
+        Assert.True(await _fixture.Scheduler.CheckExists(new Quartz.JobKey("PointsBalanceSyncWorker")));
     }
 }
