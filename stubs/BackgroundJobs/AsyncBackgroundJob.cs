@@ -20,7 +20,7 @@ public class BackgroundJobNameAttribute : Attribute
 
     public BackgroundJobNameAttribute(string name)
     {
-        Name = Check.NotNullOrWhiteSpace(name, nameof(name));
+        Name = name;
     }
 
     public static string GetName(Type jobArgsType) =>

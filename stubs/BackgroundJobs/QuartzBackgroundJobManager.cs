@@ -74,6 +74,7 @@ public class AbpBackgroundJobsQuartzModule : AbpModule
     public override void PostConfigureServices(ServiceConfigurationContext context)
     {
         var jobTypes = context.Services
+            .Where(s => !s.IsKeyedService)
             .Select(s => s.ImplementationType)
             .Where(t => t is { IsAbstract: false } && GetArgsType(t) != null)
             .Distinct()

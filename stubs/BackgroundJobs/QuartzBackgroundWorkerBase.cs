@@ -38,6 +38,7 @@ public class AbpBackgroundWorkersQuartzModule : AbpModule
     public override void PostConfigureServices(ServiceConfigurationContext context)
     {
         var workerTypes = context.Services
+            .Where(s => !s.IsKeyedService)
             .Select(s => s.ImplementationType)
             .Where(t => t is { IsAbstract: false } && typeof(QuartzBackgroundWorkerBase).IsAssignableFrom(t))
             .Distinct()

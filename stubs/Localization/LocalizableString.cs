@@ -17,7 +17,7 @@ public class LocalizableString : ILocalizableString
     public LocalizableString(Type resourceType, string name)
     {
         ResourceType = resourceType;
-        Name = Check.NotNullOrEmpty(name, nameof(name));
+        Name = name;
     }
 
     public virtual LocalizedString Localize(IStringLocalizerFactory stringLocalizerFactory)

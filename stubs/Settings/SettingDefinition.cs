@@ -16,7 +16,7 @@ public class SettingDefinition
     public SettingDefinition(string name, string defaultValue = null, ILocalizableString displayName = null,
         ILocalizableString description = null, bool isVisibleToClients = false, bool isInherited = true, bool isEncrypted = false)
     {
-        Name = Check.NotNullOrWhiteSpace(name, nameof(name));
+        Name = name;
         DefaultValue = defaultValue;
         DisplayName = displayName;
         Description = description;

@@ -12,7 +12,7 @@ public class SmsMessage
 
     public SmsMessage(string phoneNumber, string text)
     {
-        PhoneNumber = Check.NotNullOrWhiteSpace(phoneNumber, nameof(phoneNumber));
+        PhoneNumber = phoneNumber;
         Text = text;
     }
 }
