@@ -85,7 +85,7 @@ public class SchoolFixture : IAsyncLifetime
     public async Task<T> WithUnitOfWorkAsync<T>(Guid? tenantId, Func<IServiceProvider, Task<T>> action)
     {
         T result = default!;
-        await WithUnitOfWorkAsync(tenantId, async sp => result = await action(sp));
+        await WithUnitOfWorkAsync(tenantId, async sp => { result = await action(sp); });
         return result;
     }
 

@@ -128,6 +128,7 @@ public class LeaveStateCheckJob : AsyncBackgroundJob<LeaveStateCheckJobArgs>, IT
                         {
                             TenantId = leave.TenantId,
                             ApplicantId = leave.ApplicantId,
+                            LeaveId = leave.Id,
                             Number = leave.Number,
                             LeaveType = leave.LeaveType,
                             LeaveTypeLocalizedName = _localizer["Enum:LeaveType." + leave.LeaveType.ToString()],

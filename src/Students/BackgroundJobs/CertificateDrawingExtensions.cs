@@ -13,7 +13,8 @@ public static class CertificateDrawingExtensions
 {
     /// <summary>
     /// Scales the font so the text fills the image less the padding on each side. A wrapped text
-    /// is a block in the middle of the image; a single line is written across the lower part.
+    /// is a block in the upper part of the image, above the lines drawn lower down (from 0.66 of
+    /// the height); a single line is written across the lower part.
     /// </summary>
     public static IImageProcessingContext ApplyScalingWaterMark(this IImageProcessingContext context,
         Font font, string text, Color color, float padding, bool wordWrap)
@@ -29,7 +30,7 @@ public static class CertificateDrawingExtensions
             return context.DrawText(text, lineFont, color, new PointF((size.Width - line.Width) / 2, size.Height * 0.8f));
         }
 
-        var targetHeight = Math.Max(size.Height - padding * 2, 1);
+        var targetHeight = Math.Max(size.Height * 0.62f - padding, 1);
         var measured = TextMeasurer.MeasureSize(text, new TextOptions(font));
         var scaled = new Font(font, font.Size * MathF.Sqrt(targetWidth * targetHeight / (measured.Width * measured.Height)));
         var block = TextMeasurer.MeasureSize(text, new TextOptions(scaled) { WrappingLength = targetWidth });
@@ -38,7 +39,7 @@ public static class CertificateDrawingExtensions
             scaled = new Font(scaled, scaled.Size * 0.9f);
             block = TextMeasurer.MeasureSize(text, new TextOptions(scaled) { WrappingLength = targetWidth });
         }
-        return context.DrawText(text, scaled, color, new PointF(padding, (size.Height - block.Height) / 2), targetWidth);
+        return context.DrawText(text, scaled, color, new PointF(padding, padding + (targetHeight - block.Height) / 2), targetWidth);
     }
 
     /// <summary>The issuing authority, from the left offset to the right edge, above the issue date.</summary>
