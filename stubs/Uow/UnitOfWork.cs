@@ -88,11 +88,7 @@ namespace Volo.Abp.Uow
             }
         }
 
-        public void OnCompleted(Func<Task> handler)
-        {
-            if (IsCompleted) handler().GetAwaiter().GetResult();
-            else _completedHandlers.Add(handler);
-        }
+        public void OnCompleted(Func<Task> handler) => _completedHandlers.Add(handler);
 
         public void Dispose()
         {
