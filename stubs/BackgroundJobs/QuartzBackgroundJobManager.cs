@@ -73,12 +73,7 @@ public class AbpBackgroundJobsQuartzModule : AbpModule
 
     public override void PostConfigureServices(ServiceConfigurationContext context)
     {
-        var jobTypes = context.Services
-            .Where(s => !s.IsKeyedService)
-            .Select(s => s.ImplementationType)
-            .Where(t => t is { IsAbstract: false } && GetArgsType(t) != null)
-            .Distinct()
-            .ToList();
+        var jobTypes = context.Services.GetImplementationTypes(t => GetArgsType(t) != null);
         foreach (var jobType in jobTypes)
         {
             context.Services.TryAddTransient(jobType);

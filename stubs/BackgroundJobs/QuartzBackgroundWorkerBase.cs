@@ -37,12 +37,7 @@ public class AbpBackgroundWorkersQuartzModule : AbpModule
 {
     public override void PostConfigureServices(ServiceConfigurationContext context)
     {
-        var workerTypes = context.Services
-            .Where(s => !s.IsKeyedService)
-            .Select(s => s.ImplementationType)
-            .Where(t => t is { IsAbstract: false } && typeof(QuartzBackgroundWorkerBase).IsAssignableFrom(t))
-            .Distinct()
-            .ToList();
+        var workerTypes = context.Services.GetImplementationTypes(typeof(QuartzBackgroundWorkerBase).IsAssignableFrom);
         foreach (var workerType in workerTypes)
         {
             context.Services.TryAddSingleton(workerType);

@@ -22,12 +22,10 @@ namespace Volo.Abp.Domain
         public override void PostConfigureServices(ServiceConfigurationContext context)
         {
             var services = context.Services;
-            var types = services.Where(s => !s.IsKeyedService && s.ImplementationType is { IsAbstract: false })
-                .Select(s => s.ImplementationType!).Distinct().ToList();
             var handlers = new DistributedEventHandlerList();
-            handlers.AddRange(types.Where(t => t.GetInterfaces().Any(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IDistributedEventHandler<>))));
+            handlers.AddRange(services.GetImplementationTypes(t => t.GetInterfaces().Any(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IDistributedEventHandler<>))));
             var contributors = new DataSeedContributorList();
-            contributors.AddRange(types.Where(typeof(IDataSeedContributor).IsAssignableFrom));
+            contributors.AddRange(services.GetImplementationTypes(typeof(IDataSeedContributor).IsAssignableFrom));
             services.AddSingleton(handlers);
             services.AddSingleton(contributors);
 

@@ -38,7 +38,6 @@ namespace Volo.Abp.Linq
         Task<T> FirstOrDefaultAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default);
         Task<List<T>> ToListAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default);
         Task<int> CountAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default);
-        Task<bool> AnyAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default);
         Task<decimal?> SumAsync<T>(IQueryable<T> queryable, Expression<Func<T, decimal?>> selector, CancellationToken cancellationToken = default);
         Task<int> SumAsync<T>(IQueryable<T> queryable, Expression<Func<T, int>> selector, CancellationToken cancellationToken = default);
     }
@@ -54,8 +53,6 @@ namespace Volo.Abp.Linq
             => IsEf(q) ? EntityFrameworkQueryableExtensions.ToListAsync(q, ct) : Task.FromResult(q.ToList());
         public Task<int> CountAsync<T>(IQueryable<T> q, CancellationToken ct = default)
             => IsEf(q) ? EntityFrameworkQueryableExtensions.CountAsync(q, ct) : Task.FromResult(q.Count());
-        public Task<bool> AnyAsync<T>(IQueryable<T> q, CancellationToken ct = default)
-            => IsEf(q) ? EntityFrameworkQueryableExtensions.AnyAsync(q, ct) : Task.FromResult(q.Any());
         public Task<decimal?> SumAsync<T>(IQueryable<T> q, Expression<Func<T, decimal?>> selector, CancellationToken ct = default)
             => IsEf(q) ? EntityFrameworkQueryableExtensions.SumAsync(q, selector, ct) : Task.FromResult(q.Sum(selector));
         public Task<int> SumAsync<T>(IQueryable<T> q, Expression<Func<T, int>> selector, CancellationToken ct = default)

@@ -63,14 +63,6 @@ namespace Volo.Abp.EntityFrameworkCore
             return result;
         }
 
-        public override int SaveChanges(bool acceptAllChangesOnSuccess)
-        {
-            var changes = ApplyAbpConcepts();
-            var result = base.SaveChanges(acceptAllChangesOnSuccess);
-            PublishEntityEventsAsync(changes).GetAwaiter().GetResult();
-            return result;
-        }
-
         private List<(object Entity, Type EventType)> ApplyAbpConcepts()
         {
             var now = ServiceProvider?.GetService<IClock>()?.Now ?? DateTime.Now;

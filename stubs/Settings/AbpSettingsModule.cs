@@ -13,12 +13,7 @@ public class AbpSettingsModule : AbpModule
 {
     public override void PostConfigureServices(ServiceConfigurationContext context)
     {
-        var providers = context.Services
-            .Where(s => !s.IsKeyedService)
-            .Select(s => s.ImplementationType)
-            .Where(t => t != null && !t.IsAbstract && typeof(SettingDefinitionProvider).IsAssignableFrom(t))
-            .Distinct()
-            .ToList();
+        var providers = context.Services.GetImplementationTypes(typeof(SettingDefinitionProvider).IsAssignableFrom);
         var assemblies = providers.Select(t => t.Assembly).Distinct().ToList();
         int Depth(Assembly assembly) => assembly.GetReferencedAssemblies()
             .Select(name => assemblies.FirstOrDefault(a => a.GetName().Name == name.Name))

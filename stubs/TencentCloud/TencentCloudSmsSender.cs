@@ -29,14 +29,15 @@ public class TencentCloudSmsSender : ISmsSender
         var parameters = smsMessage.Properties.TryGetValue("TemplateParamSet", out var set)
             ? set as IEnumerable<string> ?? new[] { set?.ToString() }
             : Enumerable.Empty<string>();
-        var line = $"{smsMessage.PhoneNumber}\t{templateId}\t{string.Join("|", parameters)}";
+        var joinedParameters = string.Join("|", parameters);
+        var line = $"{smsMessage.PhoneNumber}\t{templateId}\t{joinedParameters}";
         lock (OutboxLock)
         {
             var folder = Path.GetDirectoryName(Path.GetFullPath(_outboxFile));
             Directory.CreateDirectory(folder!);
             File.AppendAllText(_outboxFile, line + "\n");
         }
-        _logger.LogInformation("SMS to {PhoneNumber}, template {TemplateId}, parameters {Parameters}", smsMessage.PhoneNumber, templateId, string.Join("|", parameters));
+        _logger.LogInformation("SMS to {PhoneNumber}, template {TemplateId}, parameters {Parameters}", smsMessage.PhoneNumber, templateId, joinedParameters);
         return Task.CompletedTask;
     }
 }

@@ -12,12 +12,9 @@ using Volo.Abp.DependencyInjection;
 
 namespace Volo.Abp.Uow
 {
+    /// <summary>Marks work that runs in a unit of work; the event bus, the job and worker runners and the data seeder provide it.</summary>
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Class | AttributeTargets.Interface)]
-    public class UnitOfWorkAttribute : Attribute
-    {
-        public bool? IsTransactional { get; set; }
-        public bool IsDisabled { get; set; }
-    }
+    public class UnitOfWorkAttribute : Attribute { }
 
     public interface IUnitOfWork : IDisposable
     {
