@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -11,7 +12,10 @@ using Volo.Abp.BackgroundWorkers.Quartz;
 using Volo.Abp.Quartz;
 using Volo.Abp;
 using Volo.Abp.MultiTenancy;
+using Volo.Abp.Domain.Entities;
+using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Uow;
+using Zaltavan.School.EntityFrameworkCore;
 using Xunit;
 
 namespace Zaltavan.School;
@@ -87,6 +91,27 @@ public class SchoolFixture : IAsyncLifetime
         T result = default!;
         await WithUnitOfWorkAsync(tenantId, async sp => { result = await action(sp); });
         return result;
+    }
+
+    /// <summary>Stores the rows, made inside the tenant (so they take its id), in one unit of work.</summary>
+    public Task SeedAsync(Guid tenantId, Func<object[]> rows) =>
+        WithUnitOfWorkAsync(tenantId, sp =>
+        {
+            sp.GetRequiredService<IUnitOfWorkManager>().Current.GetOrAddDbContext<SchoolDbContext>().AddRange(rows());
+            return Task.CompletedTask;
+        });
+
+    public Task<T> GetAsync<T>(Guid? tenantId, Guid id) where T : class, IEntity<Guid> =>
+        WithUnitOfWorkAsync(tenantId, sp => sp.GetRequiredService<IRepository<T, Guid>>().GetAsync(id));
+
+    /// <summary>A new mobile number, so a test reads only its own outbox lines.</summary>
+    public static string NewPhone() => "13" + Random.Shared.NextInt64(100_000_000, 999_999_999);
+
+    /// <summary>The outbox lines sent to the numbers ("+86" added where absent).</summary>
+    public string[] OutboxLines(params string[] phoneNumbers)
+    {
+        var to = phoneNumbers.Select(p => p.StartsWith("+86") ? p : "+86" + p).ToHashSet();
+        return File.Exists(OutboxFile) ? File.ReadAllLines(OutboxFile).Where(l => to.Contains(l.Split('\t')[0])).ToArray() : Array.Empty<string>();
     }
 
     private static void CopyFolder(string from, string to)

@@ -23,8 +23,6 @@ internal static class BackgroundData
         new(Guid.NewGuid(), userId, null, null, null, null, null, null, null, name, Gender.Male, StudentStatus.InSchool,
             isActive, Guid.NewGuid(), StudentProcessStatus.Pending, phoneNumber: phoneNumber, fullName: name) { TenantId = tenantId };
 
-    public static string NewPhoneNumber() => "139" + Random.Shared.Next(10000000, 99999999);
-
     /// <summary>Reads until the condition holds, for at most 30 seconds; returns the last value read.</summary>
     public static async Task<T> PollAsync<T>(Func<Task<T>> read, Func<T, bool> done)
     {

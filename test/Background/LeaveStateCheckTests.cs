@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
@@ -28,7 +27,7 @@ public class LeaveStateCheckTests
         var (pending, overdue, upcoming) = (await AddLeaveAsync(tenantId, LeaveStatus.Pending, now.AddHours(-1), now.AddDays(1)),
             await AddLeaveAsync(tenantId, LeaveStatus.Active, now.AddDays(-1), now.AddHours(-2)),
             await AddLeaveAsync(tenantId, LeaveStatus.Active, now.AddHours(-1), now.AddMinutes(10)));
-        var approverPhone = BackgroundData.NewPhoneNumber();
+        var approverPhone = SchoolFixture.NewPhone();
         await _fixture.WithUnitOfWorkAsync(tenantId, async sp =>
         {
             var approverUser = new IdentityUser(Guid.NewGuid(), "approver" + approverPhone, approverPhone + "@school.test", tenantId);
@@ -70,7 +69,7 @@ public class LeaveStateCheckTests
         DateTime? closedTime = null, StudentStatus studentState = StudentStatus.InSchool)
     {
         var userId = Guid.NewGuid();
-        var phone = BackgroundData.NewPhoneNumber();
+        var phone = SchoolFixture.NewPhone();
         var student = BackgroundData.NewStudent(tenantId, userId, "学生" + phone[^4..], phone);
         student.State = studentState;
         var leave = new Leave(Guid.NewGuid(), "L" + phone, LeaveType.Personal, begin, end, (end - begin).TotalHours, "回家", state, ApprovalStatus.Approved, closedTime)
@@ -90,9 +89,7 @@ public class LeaveStateCheckTests
     /// <summary>The outbox lines to the given numbers, read until the condition holds (at most 30 s) and then once more after a pause.</summary>
     private async Task<List<string>> PollOutboxAsync(Func<List<string>, bool> done, params string[] phones)
     {
-        Task<List<string>> Read() => Task.FromResult(File.Exists(_fixture.OutboxFile)
-            ? File.ReadAllLines(_fixture.OutboxFile).Where(l => phones.Any(p => l.StartsWith("+86" + p + "\t"))).ToList()
-            : new List<string>());
+        Task<List<string>> Read() => Task.FromResult(_fixture.OutboxLines(phones).ToList());
         await BackgroundData.PollAsync(Read, done);
         await Task.Delay(500);
         return await Read();

@@ -8,6 +8,7 @@ using Zaltavan.School.Bunks;
 using Zaltavan.School.Rooms;
 using Zaltavan.School.Students;
 using static Zaltavan.School.Events.EventTestData;
+using static Zaltavan.School.SchoolFixture;
 
 namespace Zaltavan.School.Events;
 

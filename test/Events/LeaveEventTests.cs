@@ -9,6 +9,7 @@ using Zaltavan.School.Settings;
 using Zaltavan.School.Staffs;
 using Zaltavan.School.Students;
 using static Zaltavan.School.Events.EventTestData;
+using static Zaltavan.School.SchoolFixture;
 
 namespace Zaltavan.School.Events;
 

@@ -5,6 +5,7 @@ using Zaltavan.School.Notifications;
 using Zaltavan.School.RewardPoints;
 using Zaltavan.School.Students;
 using static Zaltavan.School.Events.EventTestData;
+using static Zaltavan.School.SchoolFixture;
 
 namespace Zaltavan.School.Events;
 

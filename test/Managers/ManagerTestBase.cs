@@ -28,7 +28,7 @@ public abstract class ManagerTestBase
         => InUow(sp => call(sp.GetRequiredService<TManager>()));
 
     protected Task<TEntity> GetAsync<TEntity>(Guid id) where TEntity : class, IEntity<Guid>
-        => InUow(sp => sp.GetRequiredService<IRepository<TEntity, Guid>>().GetAsync(id));
+        => Fixture.GetAsync<TEntity>(TenantId, id);
 
     /// <summary>Inserts through the repository; a given creation time is kept (the DbContext only fills a default one).</summary>
     protected static async Task<T> Insert<T>(IServiceProvider sp, T entity, DateTime creationTime = default) where T : class, IEntity<Guid>

@@ -23,7 +23,7 @@ public class ApprovalRepositoryTests
         var begin = new DateTime(2024, 3, 1, 8, 0, 0);
         Leave NewLeave(Guid id, string number, Guid applicantId) =>
             new(id, number, default, begin, begin.AddHours(8), 8, "sick", default, default, begin.AddHours(6)) { ApplicantId = applicantId };
-        await _fixture.StoreAsync(tenantA, () => new object[]
+        await _fixture.SeedAsync(tenantA, () => new object[]
         {
             new IdentityUser(userId, "zhangwei", "zhangwei@example.com", tenantA),
             NewLeave(leaveId, "QJ20240301001", userId),
@@ -34,7 +34,7 @@ public class ApprovalRepositoryTests
             new Approver(approverId, default, default, "agreed", "step 1", leaveId, userId),
             new ApprovalRecord(recordId, "approved", "fine", approverId) { ApproverId = approverId },
         });
-        await _fixture.StoreAsync(tenantB, () => new object[] { NewLeave(Guid.NewGuid(), "QJ20240301001", Guid.NewGuid()) });
+        await _fixture.SeedAsync(tenantB, () => new object[] { NewLeave(Guid.NewGuid(), "QJ20240301001", Guid.NewGuid()) });
 
         await _fixture.WithUnitOfWorkAsync(tenantA, async sp =>
         {

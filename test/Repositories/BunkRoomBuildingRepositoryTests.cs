@@ -19,7 +19,7 @@ public class BunkRoomBuildingRepositoryTests
     {
         Guid tenantA = Guid.NewGuid(), tenantB = Guid.NewGuid();
         Guid buildingId = Guid.NewGuid(), roomId = Guid.NewGuid(), looseRoomId = Guid.NewGuid(), bunkId = Guid.NewGuid();
-        await _fixture.StoreAsync(tenantA, () => new object[]
+        await _fixture.SeedAsync(tenantA, () => new object[]
         {
             new Building(buildingId, "North Hall", null, 5, "East campus", default, default),
             new Building(Guid.NewGuid(), "South Hall", null, 3, "West campus", default, default),
@@ -28,7 +28,7 @@ public class BunkRoomBuildingRepositoryTests
             new Bunk(bunkId, "B-01", "Upper", null, default) { RoomId = roomId },
             new Bunk(Guid.NewGuid(), "B-02", "Lower", null, default) { RoomId = looseRoomId },
         });
-        await _fixture.StoreAsync(tenantB, () => new object[] { new Building(Guid.NewGuid(), "North Hall", null, 5, "East campus", default, default) });
+        await _fixture.SeedAsync(tenantB, () => new object[] { new Building(Guid.NewGuid(), "North Hall", null, 5, "East campus", default, default) });
 
         await _fixture.WithUnitOfWorkAsync(tenantA, async sp =>
         {

@@ -25,7 +25,7 @@ public class OtherRepositoryTests
         Guid studentId = Guid.NewGuid(), wayId = Guid.NewGuid(), statusId = Guid.NewGuid(), followId = Guid.NewGuid();
         Guid commentId = Guid.NewGuid(), contactId = Guid.NewGuid(), pointsId = Guid.NewGuid(), ownerId = Guid.NewGuid();
         var day = new DateTime(2024, 6, 1, 10, 0, 0);
-        await _fixture.StoreAsync(tenantA, () => new object[]
+        await _fixture.SeedAsync(tenantA, () => new object[]
         {
             NewStudent(studentId, "Zhang Wei"),
             new FollowUpWay(wayId, "Phone", null, 1),
@@ -39,7 +39,7 @@ public class OtherRepositoryTests
             new Grade(Guid.NewGuid(), "Grade 1", "G1", null, "First grade", day, day.AddYears(1)),
             new SchoolUnit(Guid.NewGuid(), "Main", "Main campus", null, 1),
         });
-        await _fixture.StoreAsync(tenantB, () => new object[]
+        await _fixture.SeedAsync(tenantB, () => new object[]
         {
             new Follow(Guid.NewGuid(), "called the mother", day, "web form", default, default),
             new RewardPointsHistory(Guid.NewGuid(), 20, 0m, "signed up", day, default),

@@ -19,7 +19,7 @@ public class ReferralRepositoryTests
         Guid tenantA = Guid.NewGuid(), tenantB = Guid.NewGuid();
         Guid categoryId = Guid.NewGuid(), studentId = Guid.NewGuid(), referralId = Guid.NewGuid(), settlementId = Guid.NewGuid(), noteId = Guid.NewGuid();
         var day = new DateTime(2024, 4, 1);
-        await _fixture.StoreAsync(tenantA, () => new object[]
+        await _fixture.SeedAsync(tenantA, () => new object[]
         {
             new ReferralCategory(categoryId, "Friend", "fr", "Bring a friend", "F1", null, default, true, 1),
             NewStudent(studentId, "Zhang Wei"),
@@ -29,7 +29,7 @@ public class ReferralRepositoryTests
             new ReferralSettlementNote(noteId, "paid in cash") { ReferralSettlementId = settlementId },
         });
         var otherReferralId = Guid.NewGuid();
-        await _fixture.StoreAsync(tenantB, () => new object[]
+        await _fixture.SeedAsync(tenantB, () => new object[]
         {
             new Referral(otherReferralId, 100m, day, 1f, null, null, null, null, default, "Spring referral"),
             new ReferralSettlement(Guid.NewGuid(), 100m, "JS20240401001", default, null, otherReferralId),

@@ -35,7 +35,7 @@ public class RepositoryRuleTests
         var tenant = Guid.NewGuid();
         var day = new DateTime(2024, 9, 1);
         DateTime? Day(int? n) => n.HasValue ? day.AddDays(n.Value) : null;
-        await _fixture.StoreAsync(tenant, () => new[] { 1, 2, 3 }.SelectMany(n => new object[]
+        await _fixture.SeedAsync(tenant, () => new[] { 1, 2, 3 }.SelectMany(n => new object[]
         {
             new Room(Guid.NewGuid(), "R" + n, null, n, n, default, default),
             new Age(Guid.NewGuid(), "A" + n, n),
@@ -59,7 +59,7 @@ public class RepositoryRuleTests
     {
         var tenant = Guid.NewGuid();
         Guid categoryId = Guid.NewGuid(), classId = Guid.NewGuid(), otherClassId = Guid.NewGuid(), staffId = Guid.NewGuid();
-        await _fixture.StoreAsync(tenant, () => new object[]
+        await _fixture.SeedAsync(tenant, () => new object[]
         {
             new PayUnitCategory(categoryId, "Allowance", "Allowance", null, 1),
             new PayUnit(Guid.NewGuid(), "Meal", "meal", "Meal", default) { PayUnitCategoryId = categoryId },
@@ -91,14 +91,14 @@ public class RepositoryRuleTests
     public async Task The_tenant_filter_holds_in_joins_reads_and_bulk_deletes()
     {
         Guid tenantA = Guid.NewGuid(), tenantB = Guid.NewGuid(), buildingB = Guid.NewGuid(), roomB = Guid.NewGuid(), roomA = Guid.NewGuid();
-        await _fixture.StoreAsync(tenantB, () => new object[]
+        await _fixture.SeedAsync(tenantB, () => new object[]
         {
             new Building(buildingB, "Other hall", null, 2, null, default, default),
             new Room(roomB, "B1", null, 1, 2, default, default) { BuildingId = buildingB },
             new Age(Guid.NewGuid(), "Teen", 15),
             new SchoolGrade(Guid.NewGuid(), "Year 1", 1, stage: "Primary"),
         });
-        await _fixture.StoreAsync(tenantA, () => new object[]
+        await _fixture.SeedAsync(tenantA, () => new object[]
         {
             new Room(roomA, "A1", null, 1, 2, default, default) { BuildingId = buildingB }, // points at another tenant's building
             new Age(Guid.NewGuid(), "Teen", 15),
@@ -140,7 +140,7 @@ public class RepositoryRuleTests
         var tenant = Guid.NewGuid();
         Guid studentId = Guid.NewGuid(), leaveSchoolId = Guid.NewGuid(), contactId = Guid.NewGuid();
         Guid structureId = Guid.NewGuid(), payUnitId = Guid.NewGuid(), linkId = Guid.NewGuid();
-        await _fixture.StoreAsync(tenant, () => new object[]
+        await _fixture.SeedAsync(tenant, () => new object[]
         {
             NewStudent(studentId, "Zhang Wei", "S1"),
             NewStudent(Guid.NewGuid(), "Wang Fang", "S2"),
@@ -176,7 +176,7 @@ public class RepositoryRuleTests
     public async Task Sorting_is_dynamic_and_the_default_order_pages_without_overlap()
     {
         var tenant = Guid.NewGuid();
-        await _fixture.StoreAsync(tenant, () => Enumerable.Range(1, 40)
+        await _fixture.SeedAsync(tenant, () => Enumerable.Range(1, 40)
             .Select(n => (object)new Job(Guid.NewGuid(), "Job" + n, "Job " + n, null, n % 3)).ToArray());
 
         await _fixture.WithUnitOfWorkAsync(tenant, async sp =>

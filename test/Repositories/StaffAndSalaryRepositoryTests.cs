@@ -22,7 +22,7 @@ public class StaffAndSalaryRepositoryTests
         var may = new DateTime(2024, 5, 31);
         Salary NewSalary(Guid id, string serialNumber, Guid? staffId) =>
             new(id, "May", "May 2024", may, null, 5000m, 4800m, serialNumber, may, null, 5000m) { StaffId = staffId, PayStructureId = staffId == liId ? structureId : null };
-        await _fixture.StoreAsync(tenantA, () => new object[]
+        await _fixture.SeedAsync(tenantA, () => new object[]
         {
             new Job(jobId, "Teacher", "Teacher", null, 1),
             new Staff(liId, null, jobId, "Li Lei", default, false, serialNumber: "T001"),
@@ -33,7 +33,7 @@ public class StaffAndSalaryRepositoryTests
             new PayItem(itemId, "Base pay", 3000m, 1m, 3000m, 3000m, 1) { SalaryId = salaryId },
             new StaffAnnualCost(costId, liId, Guid.NewGuid(), "FY2024", "2024", 60000m, 0m, 0m, 2024, new DateTime(2024, 1, 1), new DateTime(2024, 12, 31)),
         });
-        await _fixture.StoreAsync(tenantB, () => new object[] { new Staff(Guid.NewGuid(), null, null, "Li Lei", default, false), NewSalary(Guid.NewGuid(), "GZ202405001", null) });
+        await _fixture.SeedAsync(tenantB, () => new object[] { new Staff(Guid.NewGuid(), null, null, "Li Lei", default, false), NewSalary(Guid.NewGuid(), "GZ202405001", null) });
 
         await _fixture.WithUnitOfWorkAsync(tenantA, async sp =>
         {

@@ -21,7 +21,7 @@ public class StudentAndClassRepositoryTests
         Guid tenantA = Guid.NewGuid(), tenantB = Guid.NewGuid();
         Guid categoryId = Guid.NewGuid(), classId = Guid.NewGuid(), staffId = Guid.NewGuid(), classStaffId = Guid.NewGuid();
         Guid zhangId = Guid.NewGuid(), wangId = Guid.NewGuid();
-        await _fixture.StoreAsync(tenantA, () => new object[]
+        await _fixture.SeedAsync(tenantA, () => new object[]
         {
             new ClassCategory(categoryId, "Arts", "Arts", null, 1),
             new Class(classId, "Sunflower", "C01", "Sunflower class", null, true, 1) { ClassCategoryId = categoryId },
@@ -33,7 +33,7 @@ public class StudentAndClassRepositoryTests
             new StudentClass(Guid.NewGuid(), zhangId, classId, true, "new", null, null, true, 1),
             new StudentClass(Guid.NewGuid(), wangId, classId, false, "new", null, null, true, 2),
         });
-        await _fixture.StoreAsync(tenantB, () => new object[] { NewStudent(Guid.NewGuid(), "Zhang Wei", "S2024001") });
+        await _fixture.SeedAsync(tenantB, () => new object[] { NewStudent(Guid.NewGuid(), "Zhang Wei", "S2024001") });
 
         await _fixture.WithUnitOfWorkAsync(tenantA, async sp =>
         {
