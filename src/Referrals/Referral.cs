@@ -51,7 +51,7 @@ public class Referral : AuditedEntity<Guid>,IMultiTenant
     /// Percentage of BasicAmount that may be settled; for example, BasicAmount 1000 with Point 15
     /// allows a maximum settlement of 150.
     /// </summary>
-    public virtual float Point { get; set; }
+    public virtual double Point { get; set; }
 
     /// <summary>
     /// 基本提成金额
@@ -111,7 +111,7 @@ public class Referral : AuditedEntity<Guid>,IMultiTenant
     /// The progress values, ProgressState, Proportion and Point are stored as given; this
     /// constructor relates none of them to each other.
     /// </summary>
-    public Referral(Guid id, string keyResult, int progressInitialValue, int progressCurrentValue, int progressTargetValue, ProgressStatus progressState, double proportion, float point, decimal basicAmount, string referralName, ReferralType referralType, SettlementStatus settlementState, Guid? referrerId = null)
+    public Referral(Guid id, string keyResult, int progressInitialValue, int progressCurrentValue, int progressTargetValue, ProgressStatus progressState, double proportion, double point, decimal basicAmount, string referralName, ReferralType referralType, SettlementStatus settlementState, Guid? referrerId = null)
     {
         Id = id;
         // keyResult must be non-null and at most 256 characters; referralName gets only the
@@ -140,7 +140,7 @@ public class Referral : AuditedEntity<Guid>,IMultiTenant
         Guid id,
         [CanBeNull] decimal basicAmount,
         DateTime referralDate,
-        [CanBeNull] float point,
+        [CanBeNull] double point,
         [CanBeNull] Guid? studentId,
         [CanBeNull] string note,
         [CanBeNull] Guid? appUserId,

@@ -55,7 +55,8 @@ namespace Zaltavan.School.Students
 
         /// <summary>
         /// Looks the student up by linked identity user; a null or empty userId, or no matching
-        /// student, changes nothing. previousUserId is not read.
+        /// student, changes nothing. A previousUserId other than userId clears the bunk from the
+        /// student linked to it who still holds that bunk.
         /// </summary>
         [UnitOfWork]
         public virtual async Task UpdateStudentBunk(Guid? tenantId, Guid? userId, Guid? previousUserId, Guid? bunkId, Guid? roomId)
@@ -74,6 +75,19 @@ namespace Zaltavan.School.Students
                         student.BunkId = bunkId;
                         student.DormitoryRoomId = roomId;
                         await _studentRepository.UpdateAsync(student);
+                    }
+                }
+
+                if (previousUserId != null && previousUserId != Guid.Empty && previousUserId != userId)
+                {
+                    var students = await _studentRepository.GetQueryableAsync();
+                    students = students.Where(s => s.AppUserId == previousUserId && s.BunkId == bunkId);
+                    var previous = await AsyncExecuter.FirstOrDefaultAsync(students);
+                    if (previous != null)
+                    {
+                        previous.BunkId = null;
+                        previous.DormitoryRoomId = null;
+                        await _studentRepository.UpdateAsync(previous);
                     }
                 }
             }

@@ -42,6 +42,16 @@ public class DormitoryEventTests
         student = await _fixture.GetAsync<Student>(tenantId, student.Id);
         Assert.Equal((bunk.Id, room.Id), (student.BunkId, student.DormitoryRoomId));
 
+        // The bed moves to another student and leaves the first one.
+        var otherUserId = Guid.NewGuid();
+        Student other = null;
+        await _fixture.SeedAsync(tenantId, () => new object[] { other = NewStudent("李小红", NewPhone(), otherUserId) });
+        await _fixture.PublishAsync(tenantId, new BunkUserChangedEto { TenantId = tenantId, UserId = otherUserId, PreviousUserId = userId, BunkId = bunk.Id, RoomId = room.Id });
+
+        student = await _fixture.GetAsync<Student>(tenantId, student.Id);
+        other = await _fixture.GetAsync<Student>(tenantId, other.Id);
+        Assert.Equal(((Guid?)null, (Guid?)null, (Guid?)bunk.Id, (Guid?)room.Id), (student.BunkId, student.DormitoryRoomId, other.BunkId, other.DormitoryRoomId));
+
         // The bed is emptied: no bunk of the room is in use any more.
         await _fixture.WithUnitOfWorkAsync(tenantId, async sp =>
         {
@@ -51,9 +61,11 @@ public class DormitoryEventTests
             emptied.State = BunkStatus.NotAssigned;
             await bunks.UpdateAsync(emptied);
         });
-        await _fixture.PublishAsync(tenantId, new BunkUserChangedEto { TenantId = tenantId, PreviousUserId = userId, BunkId = bunk.Id, RoomId = room.Id });
+        await _fixture.PublishAsync(tenantId, new BunkUserChangedEto { TenantId = tenantId, PreviousUserId = otherUserId, BunkId = bunk.Id, RoomId = room.Id });
 
         Assert.Equal(RoomStatus.Vacant, (await _fixture.GetAsync<Room>(tenantId, room.Id)).State);
+        other = await _fixture.GetAsync<Student>(tenantId, other.Id);
+        Assert.Equal(((Guid?)null, (Guid?)null), (other.BunkId, other.DormitoryRoomId));
     }
 
     private async Task<(Guid TenantId, Student Student, Bunk Bunk, string Parent)> SeedBoarderAsync()

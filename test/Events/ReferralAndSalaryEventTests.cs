@@ -15,20 +15,21 @@ public class ReferralAndSalaryEventTests
 
     public ReferralAndSalaryEventTests(SchoolFixture fixture) { _fixture = fixture; }
 
-    /// <summary>The referral's maximum is 1000 × 15% = 150; only completed settlements count.</summary>
+    /// <summary>The referral's maximum is 1000 × 15% = 150, or 100000 × 7.2% = 7200; only completed settlements count.</summary>
     [Theory]
     [InlineData("Created", SettlementStatus.NotSettled, 50, SettlementStatus.SettlementInProgress)]
     [InlineData("Updated", SettlementStatus.SettlementInProgress, 150, SettlementStatus.SettledInFull)]
     [InlineData("Deleted", SettlementStatus.SettledInFull, 100, SettlementStatus.SettlementInProgress)]
     [InlineData("Created", SettlementStatus.Closed, 150, SettlementStatus.Closed)]
+    [InlineData("Created", SettlementStatus.SettlementInProgress, 7200, SettlementStatus.SettledInFull, 100000, 7.2)]
     public async Task Referral_settlement_events_set_the_settlement_state_from_the_completed_total(
-        string change, SettlementStatus before, int completed, SettlementStatus expected)
+        string change, SettlementStatus before, int completed, SettlementStatus expected, int basicAmount = 1000, double point = 15)
     {
         var tenantId = Guid.NewGuid();
         var referralId = Guid.NewGuid();
         await _fixture.SeedAsync(tenantId, () => new object[]
         {
-            new Referral(referralId, "推荐", 0, 0, 0, ProgressStatus.NotStarted, 0, 15f, 1000m, "王小明", ReferralType.Student, before),
+            new Referral(referralId, "推荐", 0, 0, 0, ProgressStatus.NotStarted, 0, point, basicAmount, "王小明", ReferralType.Student, before),
             new ReferralSettlement(Guid.NewGuid(), completed, "JS01", PaymentStatus.Completed, null, referralId),
             new ReferralSettlement(Guid.NewGuid(), 100m, "JS02", PaymentStatus.Pending, null, referralId)
         });
