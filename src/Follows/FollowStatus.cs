@@ -1,5 +1,4 @@
 using System;
-using Volo.Abp;
 using Volo.Abp.Domain.Entities.Auditing;
 using Volo.Abp.MultiTenancy;
 
@@ -17,18 +16,5 @@ public class FollowStatus : AuditedEntity<Guid>, IMultiTenant
     public FollowStatus()
     {
 
-    }
-
-    /// <summary>
-    /// Name must not be null and stays within 128 characters.
-    /// </summary>
-    public FollowStatus(Guid id, string name, bool isPreSelected, int displayOrder)
-    {
-        Id = id;
-        Check.NotNull(name, nameof(name));
-        Check.Length(name, nameof(name), 128, 0);
-        Name = name;
-        IsPreSelected = isPreSelected;
-        DisplayOrder = displayOrder;
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using Volo.Abp;
 using Volo.Abp.Domain.Entities.Auditing;
 using Volo.Abp.MultiTenancy;
 
@@ -17,19 +16,5 @@ public class FollowUpWay : AuditedEntity<Guid>, IMultiTenant
     public FollowUpWay()
     {
 
-    }
-
-    /// <summary>
-    /// Name must not be null and stays within 128 characters; description may be null, capped at 256.
-    /// </summary>
-    public FollowUpWay(Guid id, string name, string description, int displayOrder)
-    {
-        Id = id;
-        Check.NotNull(name, nameof(name));
-        Check.Length(name, nameof(name), 128, 0);
-        Check.Length(description, nameof(description), 256, 0);
-        Name = name;
-        Description = description;
-        DisplayOrder = displayOrder;
     }
 }

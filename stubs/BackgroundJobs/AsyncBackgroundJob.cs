@@ -1,15 +1,11 @@
 // Stand-in for ABP's background jobs (Volo.Abp.BackgroundJobs): the job base class and the job name attribute.
 using System;
 using System.Threading.Tasks;
-using Microsoft.Extensions.Logging;
-using Microsoft.Extensions.Logging.Abstractions;
 
 namespace Volo.Abp.BackgroundJobs;
 
 public abstract class AsyncBackgroundJob<TArgs>
 {
-    public ILogger Logger { get; set; } = NullLogger.Instance;
-
     public abstract Task ExecuteAsync(TArgs args);
 }
 

@@ -7,7 +7,6 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
-using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using Quartz;
 using Volo.Abp.DependencyInjection;
@@ -58,7 +57,6 @@ public class QuartzJobExecutionAdapter<TArgs> : IJob
         var args = JsonSerializer.Deserialize<TArgs>(context.JobDetail.JobDataMap.GetString(QuartzBackgroundJobManager.ArgsKey)!);
         var jobType = _options.JobTypesByArgsType[typeof(TArgs)];
         var job = (AsyncBackgroundJob<TArgs>)_serviceProvider.GetRequiredService(jobType);
-        job.Logger = _serviceProvider.GetRequiredService<ILoggerFactory>().CreateLogger(jobType);
         await job.ExecuteAsync(args);
     }
 }

@@ -19,14 +19,11 @@ namespace Volo.CmsKit.Newsletters
     public class NewsletterPreferenceDefinition
     {
         public ILocalizableString DisplayPreference { get; }
-        public ILocalizableString Definition { get; }
         public ILocalizableString PrivacyMessageTitle { get; }
 
-        public NewsletterPreferenceDefinition(ILocalizableString displayPreference, ILocalizableString definition = null,
-            ILocalizableString privacyMessageTitle = null)
+        public NewsletterPreferenceDefinition(ILocalizableString displayPreference, ILocalizableString privacyMessageTitle = null)
         {
             DisplayPreference = displayPreference;
-            Definition = definition;
             PrivacyMessageTitle = privacyMessageTitle;
         }
     }

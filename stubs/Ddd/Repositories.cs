@@ -23,7 +23,6 @@ namespace Volo.Abp.Domain.Repositories
         Task<TEntity> UpdateAsync(TEntity entity, bool autoSave = false, CancellationToken cancellationToken = default);
         Task UpdateManyAsync(IEnumerable<TEntity> entities, bool autoSave = false, CancellationToken cancellationToken = default);
         Task DeleteAsync(TEntity entity, bool autoSave = false, CancellationToken cancellationToken = default);
-        Task DeleteAsync(TKey id, bool autoSave = false, CancellationToken cancellationToken = default);
         Task DeleteManyAsync(IEnumerable<TEntity> entities, bool autoSave = false, CancellationToken cancellationToken = default);
     }
 }

@@ -7,7 +7,6 @@ using System.Linq.Expressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.EntityFrameworkCore.Query;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -42,21 +41,14 @@ namespace Volo.Abp.Linq
         Task<int> SumAsync<T>(IQueryable<T> queryable, Expression<Func<T, int>> selector, CancellationToken cancellationToken = default);
     }
 
-    /// <summary>Hands on to EF Core's async LINQ; plain LINQ for in-memory queryables.</summary>
+    /// <summary>Hands on to EF Core's async LINQ; every queryable comes from a repository.</summary>
     public class EfCoreAsyncQueryableExecuter : IAsyncQueryableExecuter, ISingletonDependency
     {
-        private static bool IsEf<T>(IQueryable<T> q) => q.Provider is IAsyncQueryProvider;
-
-        public Task<T> FirstOrDefaultAsync<T>(IQueryable<T> q, CancellationToken ct = default)
-            => IsEf(q) ? EntityFrameworkQueryableExtensions.FirstOrDefaultAsync(q, ct) : Task.FromResult(q.FirstOrDefault());
-        public Task<List<T>> ToListAsync<T>(IQueryable<T> q, CancellationToken ct = default)
-            => IsEf(q) ? EntityFrameworkQueryableExtensions.ToListAsync(q, ct) : Task.FromResult(q.ToList());
-        public Task<int> CountAsync<T>(IQueryable<T> q, CancellationToken ct = default)
-            => IsEf(q) ? EntityFrameworkQueryableExtensions.CountAsync(q, ct) : Task.FromResult(q.Count());
-        public Task<decimal?> SumAsync<T>(IQueryable<T> q, Expression<Func<T, decimal?>> selector, CancellationToken ct = default)
-            => IsEf(q) ? EntityFrameworkQueryableExtensions.SumAsync(q, selector, ct) : Task.FromResult(q.Sum(selector));
-        public Task<int> SumAsync<T>(IQueryable<T> q, Expression<Func<T, int>> selector, CancellationToken ct = default)
-            => IsEf(q) ? EntityFrameworkQueryableExtensions.SumAsync(q, selector, ct) : Task.FromResult(q.Sum(selector));
+        public Task<T> FirstOrDefaultAsync<T>(IQueryable<T> q, CancellationToken ct = default) => q.FirstOrDefaultAsync(ct);
+        public Task<List<T>> ToListAsync<T>(IQueryable<T> q, CancellationToken ct = default) => q.ToListAsync(ct);
+        public Task<int> CountAsync<T>(IQueryable<T> q, CancellationToken ct = default) => q.CountAsync(ct);
+        public Task<decimal?> SumAsync<T>(IQueryable<T> q, Expression<Func<T, decimal?>> selector, CancellationToken ct = default) => q.SumAsync(selector, ct);
+        public Task<int> SumAsync<T>(IQueryable<T> q, Expression<Func<T, int>> selector, CancellationToken ct = default) => q.SumAsync(selector, ct);
     }
 }
 

@@ -144,12 +144,6 @@ namespace Volo.Abp.Domain.Repositories.EntityFrameworkCore
             if (autoSave) await dbContext.SaveChangesAsync(cancellationToken);
         }
 
-        public virtual async Task DeleteAsync(TKey id, bool autoSave = false, CancellationToken cancellationToken = default)
-        {
-            var entity = await FindAsync(id, cancellationToken: cancellationToken);
-            if (entity != null) await DeleteAsync(entity, autoSave, cancellationToken);
-        }
-
         public virtual async Task DeleteManyAsync(IEnumerable<TEntity> entities, bool autoSave = false, CancellationToken cancellationToken = default)
         {
             foreach (var entity in entities.ToList()) await DeleteAsync(entity, false, cancellationToken);
@@ -162,14 +156,9 @@ namespace Volo.Abp.Domain.Entities
 {
     public class EntityNotFoundException : AbpException
     {
-        public Type EntityType { get; }
-        public object Id { get; }
-
         public EntityNotFoundException(Type entityType, object id)
             : base($"There is no such an entity. Entity type: {entityType.FullName}, id: {id}")
         {
-            EntityType = entityType;
-            Id = id;
         }
     }
 }

@@ -13,8 +13,6 @@ namespace Volo.Abp.Identity
         public virtual Guid? TenantId { get; protected set; }
         public virtual string UserName { get; protected set; }
         public virtual string Email { get; protected set; }
-        public virtual string Name { get; set; }
-        public virtual string Surname { get; set; }
         public virtual string PhoneNumber { get; protected set; }
 
         protected IdentityUser() { }

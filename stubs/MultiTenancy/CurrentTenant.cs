@@ -10,9 +10,7 @@ namespace Volo.Abp.MultiTenancy
 
     public interface ICurrentTenant
     {
-        Guid? Id { get; }
-        bool IsAvailable { get; }
-        IDisposable Change(Guid? id, string name = null);
+        IDisposable Change(Guid? id);
     }
 
     public class AbpMultiTenancyOptions { public bool IsEnabled { get; set; } }
@@ -26,10 +24,7 @@ namespace Volo.Abp.MultiTenancy
 
     public class CurrentTenant : ICurrentTenant, ISingletonDependency
     {
-        public Guid? Id => AsyncLocalCurrentTenantAccessor.Current;
-        public bool IsAvailable => Id.HasValue;
-
-        public IDisposable Change(Guid? id, string name = null)
+        public IDisposable Change(Guid? id)
         {
             var previous = AsyncLocalCurrentTenantAccessor.Current;
             AsyncLocalCurrentTenantAccessor.Current = id;

@@ -15,14 +15,12 @@ namespace Volo.Saas.Tenants
     public class Tenant : FullAuditedAggregateRoot<Guid>
     {
         public virtual string Name { get; protected set; }
-        public virtual Guid? EditionId { get; set; }
 
         protected Tenant() { }
 
-        public Tenant(Guid id, string name, Guid? editionId = null) : base(id)
+        public Tenant(Guid id, string name) : base(id)
         {
             Name = Check.NotNullOrWhiteSpace(name, nameof(name));
-            EditionId = editionId;
         }
     }
 }

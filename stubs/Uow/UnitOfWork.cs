@@ -18,8 +18,6 @@ namespace Volo.Abp.Uow
 
     public interface IUnitOfWork : IDisposable
     {
-        Guid Id { get; }
-        IServiceProvider ServiceProvider { get; }
         bool IsCompleted { get; }
         Task SaveChangesAsync(CancellationToken cancellationToken = default);
         Task CompleteAsync(CancellationToken cancellationToken = default);
@@ -40,9 +38,7 @@ namespace Volo.Abp.Uow
         private readonly Dictionary<Type, DbContext> _dbContexts = new();
         private readonly List<Func<Task>> _completedHandlers = new();
 
-        public Guid Id { get; } = Guid.NewGuid();
         public UnitOfWork Outer { get; }
-        public IServiceProvider ServiceProvider => _scope.ServiceProvider;
         public bool IsCompleted { get; private set; }
         public bool IsDisposed { get; private set; }
 
@@ -57,9 +53,9 @@ namespace Volo.Abp.Uow
         {
             if (!_dbContexts.TryGetValue(typeof(TDbContext), out var dbContext))
             {
-                dbContext = ServiceProvider.GetRequiredService<TDbContext>();
+                dbContext = _scope.ServiceProvider.GetRequiredService<TDbContext>();
                 if (dbContext is EntityFrameworkCore.IAbpEfCoreDbContext abpDbContext)
-                    abpDbContext.ServiceProvider = ServiceProvider;
+                    abpDbContext.ServiceProvider = _scope.ServiceProvider;
                 _dbContexts[typeof(TDbContext)] = dbContext;
             }
             return (TDbContext)dbContext;
@@ -104,8 +100,6 @@ namespace Volo.Abp.Uow
 
         public ChildUnitOfWork(IUnitOfWork parent) { _parent = parent; }
 
-        public Guid Id => _parent.Id;
-        public IServiceProvider ServiceProvider => _parent.ServiceProvider;
         public bool IsCompleted => _parent.IsCompleted;
         public Task SaveChangesAsync(CancellationToken cancellationToken = default) => _parent.SaveChangesAsync(cancellationToken);
         public Task CompleteAsync(CancellationToken cancellationToken = default) => Task.CompletedTask;

@@ -22,14 +22,16 @@ public class OtherRepositoryTests
     public async Task Follows_contacts_points_and_lookups_are_listed_counted_and_read_with_their_related_rows()
     {
         Guid tenantA = Guid.NewGuid(), tenantB = Guid.NewGuid();
-        Guid studentId = Guid.NewGuid(), wayId = Guid.NewGuid(), statusId = Guid.NewGuid(), followId = Guid.NewGuid();
+        Guid studentId = Guid.NewGuid(), followId = Guid.NewGuid();
         Guid commentId = Guid.NewGuid(), contactId = Guid.NewGuid(), pointsId = Guid.NewGuid(), ownerId = Guid.NewGuid();
         var day = new DateTime(2024, 6, 1, 10, 0, 0);
+        FollowUpWay way = null;
+        FollowStatus status = null;
+        await _fixture.SeedAsync(tenantA, () => new object[] { way = new FollowUpWay { Name = "Phone", DisplayOrder = 1 }, status = new FollowStatus { Name = "Interested", IsPreSelected = true, DisplayOrder = 1 } });
+        Guid wayId = way.Id, statusId = status.Id;
         await _fixture.SeedAsync(tenantA, () => new object[]
         {
             NewStudent(studentId, "Zhang Wei"),
-            new FollowUpWay(wayId, "Phone", null, 1),
-            new FollowStatus(statusId, "Interested", true, 1),
             new Follow(followId, "called the mother", day, "web form", default, default, day.AddDays(7)) { FollowUpWayId = wayId, FollowStatusId = statusId, StudentId = studentId },
             new Follow(Guid.NewGuid(), "called again", day.AddDays(1), "web form", default, default),
             new Comment(commentId, "Note", "call back next week") { FollowId = followId },

@@ -152,8 +152,8 @@ public class RepositoryRuleTests
         });
         await _fixture.WithUnitOfWorkAsync(tenant, async sp =>
         {
-            await sp.R<IStudentRepository>().DeleteAsync(studentId);
-            await sp.R<IPayUnitRepository>().DeleteAsync(payUnitId);
+            await sp.R<IStudentRepository>().DeleteAsync(await sp.R<IStudentRepository>().GetAsync(studentId));
+            await sp.R<IPayUnitRepository>().DeleteAsync(await sp.R<IPayUnitRepository>().GetAsync(payUnitId));
         });
 
         await _fixture.WithUnitOfWorkAsync(tenant, async sp =>
