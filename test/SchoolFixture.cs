@@ -15,7 +15,9 @@ using Volo.Abp.MultiTenancy;
 using Volo.Abp.Domain.Entities;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Uow;
+using Zaltavan.School.Common;
 using Zaltavan.School.EntityFrameworkCore;
+using Zaltavan.School.Students;
 using Xunit;
 
 namespace Zaltavan.School;
@@ -106,6 +108,12 @@ public class SchoolFixture : IAsyncLifetime
 
     /// <summary>A new mobile number, so a test reads only its own outbox lines.</summary>
     public static string NewPhone() => "13" + Random.Shared.NextInt64(100_000_000, 999_999_999);
+
+    /// <summary>An active student in school, of the tenant it is made in.</summary>
+    public static Student NewStudent(string name, string phoneNumber = null, Guid? appUserId = null, DateTime? checkInDate = null, Guid? classId = null,
+        Guid? id = null, string serialNumber = null, Guid? termId = null, bool isActive = true) =>
+        new(id ?? Guid.NewGuid(), appUserId, termId, null, classId, null, null, null, null, name, Gender.Male, StudentStatus.InSchool, isActive,
+            Guid.Empty, StudentProcessStatus.Completed, serialNumber: serialNumber, phoneNumber: phoneNumber, checkInDate: checkInDate, fullName: name);
 
     /// <summary>The outbox lines sent to the numbers ("+86" added where absent).</summary>
     public string[] OutboxLines(params string[] phoneNumbers)

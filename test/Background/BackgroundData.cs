@@ -3,12 +3,10 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using Volo.Abp.Domain.Repositories;
 using Volo.Saas.Tenants;
-using Zaltavan.School.Common;
-using Zaltavan.School.Students;
 
 namespace Zaltavan.School.Background;
 
-/// <summary>Data the background tests share: a tenant row the workers fan out to, students, polling.</summary>
+/// <summary>Data the background tests share: a tenant row the workers fan out to, polling.</summary>
 internal static class BackgroundData
 {
     public static async Task<Guid> NewTenantAsync(SchoolFixture fixture)
@@ -18,10 +16,6 @@ internal static class BackgroundData
             sp.GetRequiredService<IRepository<Tenant, Guid>>().InsertAsync(new Tenant(tenantId, "t" + tenantId.ToString("N"))));
         return tenantId;
     }
-
-    public static Student NewStudent(Guid tenantId, Guid? userId, string name, string phoneNumber = null, bool isActive = true) =>
-        new(Guid.NewGuid(), userId, null, null, null, null, null, null, null, name, Gender.Male, StudentStatus.InSchool,
-            isActive, Guid.NewGuid(), StudentProcessStatus.Pending, phoneNumber: phoneNumber, fullName: name) { TenantId = tenantId };
 
     /// <summary>Reads until the condition holds, for at most 30 seconds; returns the last value read.</summary>
     public static async Task<T> PollAsync<T>(Func<Task<T>> read, Func<T, bool> done)

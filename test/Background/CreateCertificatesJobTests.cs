@@ -14,6 +14,7 @@ using Volo.Abp.Caching;
 using Xunit;
 using Zaltavan.School.Students;
 using Zaltavan.School.Students.BackgroundJobs;
+using static Zaltavan.School.SchoolFixture;
 
 namespace Zaltavan.School.Background;
 
@@ -39,10 +40,9 @@ public class CreateCertificatesJobTests
     {
         var tenantId = Guid.NewGuid();
         var batch = "batch-" + type;
-        var (drawn, skipped) = (BackgroundData.NewStudent(tenantId, null, "张小明"), BackgroundData.NewStudent(tenantId, null, "李小红"));
-        drawn.SerialNumber = "2024-0017";
-        drawn.CheckInDate = new DateTime(2023, 9, 1);
-        await AddStudentsAsync(tenantId, drawn, skipped);
+        Student drawn = null, skipped = null;
+        await _fixture.SeedAsync(tenantId, () => new object[]
+            { drawn = NewStudent("张小明", checkInDate: new DateTime(2023, 9, 1), serialNumber: "2024-0017"), skipped = NewStudent("李小红") });
         _cache.GetOrAdd(Key(drawn.Id, batch), () => new CertificateCreatedCacheItem { StudentId = drawn.Id, BatchName = batch });
 
         await RunAsync(new CreateCertificatesJobArgs
@@ -70,9 +70,9 @@ public class CreateCertificatesJobTests
     public async Task Job_rejects_a_batch_name_outside_the_certificates_folder()
     {
         var tenantId = Guid.NewGuid();
-        var student = BackgroundData.NewStudent(tenantId, null, "王小刚");
+        Student student = null;
         var batch = "../escaped-" + tenantId.ToString("N");
-        await AddStudentsAsync(tenantId, student);
+        await _fixture.SeedAsync(tenantId, () => new object[] { student = NewStudent("王小刚") });
         _cache.GetOrAdd(Key(student.Id, batch), () => new CertificateCreatedCacheItem { StudentId = student.Id, BatchName = batch });
 
         await RunAsync(new CreateCertificatesJobArgs { TenantId = tenantId, StudentIds = new List<Guid> { student.Id }, BatchName = batch });
@@ -84,9 +84,6 @@ public class CreateCertificatesJobTests
     }
 
     private static CertificateCreatedCacheKey Key(Guid studentId, string batch) => new() { StudentId = studentId, BatchName = batch };
-
-    private Task AddStudentsAsync(Guid tenantId, params Student[] students) =>
-        _fixture.WithUnitOfWorkAsync(tenantId, sp => sp.GetRequiredService<IStudentRepository>().InsertManyAsync(students));
 
     /// <summary>Enqueues the job as the application layer does and waits (at most 30 s) until the scheduler has run it.</summary>
     private async Task RunAsync(CreateCertificatesJobArgs args)

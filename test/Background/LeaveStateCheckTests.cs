@@ -70,14 +70,15 @@ public class LeaveStateCheckTests
     {
         var userId = Guid.NewGuid();
         var phone = SchoolFixture.NewPhone();
-        var student = BackgroundData.NewStudent(tenantId, userId, "学生" + phone[^4..], phone);
-        student.State = studentState;
-        var leave = new Leave(Guid.NewGuid(), "L" + phone, LeaveType.Personal, begin, end, (end - begin).TotalHours, "回家", state, ApprovalStatus.Approved, closedTime)
-            { TenantId = tenantId, ApplicantId = userId };
-        await _fixture.WithUnitOfWorkAsync(tenantId, async sp =>
+        Student student = null;
+        Leave leave = null;
+        await _fixture.SeedAsync(tenantId, () =>
         {
-            await sp.GetRequiredService<IStudentRepository>().InsertAsync(student);
-            await sp.GetRequiredService<ILeaveRepository>().InsertAsync(leave);
+            student = SchoolFixture.NewStudent("学生" + phone[^4..], phone, userId);
+            student.State = studentState;
+            leave = new Leave(Guid.NewGuid(), "L" + phone, LeaveType.Personal, begin, end, (end - begin).TotalHours, "回家", state, ApprovalStatus.Approved, closedTime)
+                { ApplicantId = userId };
+            return new object[] { student, leave };
         });
         return (leave.Id, student.Id, phone);
     }

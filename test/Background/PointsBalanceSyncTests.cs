@@ -20,11 +20,11 @@ public class PointsBalanceSyncTests
     {
         var tenantId = await BackgroundData.NewTenantAsync(_fixture);
         var (activeUser, inactiveUser) = (Guid.NewGuid(), Guid.NewGuid());
-        var active = BackgroundData.NewStudent(tenantId, activeUser, "赵小东");
-        var inactive = BackgroundData.NewStudent(tenantId, inactiveUser, "钱小西", isActive: false);
+        Student active = null, inactive = null;
         await _fixture.WithUnitOfWorkAsync(tenantId, async sp =>
         {
-            await sp.GetRequiredService<IStudentRepository>().InsertManyAsync(new[] { active, inactive });
+            await sp.GetRequiredService<IStudentRepository>().InsertManyAsync(new[]
+                { active = SchoolFixture.NewStudent("赵小东", appUserId: activeUser), inactive = SchoolFixture.NewStudent("钱小西", appUserId: inactiveUser, isActive: false) });
             var histories = sp.GetRequiredService<IRewardPointsHistoryRepository>();
             foreach (var (user, points) in new[] { (activeUser, 30), (activeUser, 20), (activeUser, -5), (inactiveUser, 10) })
                 await histories.InsertAsync(new RewardPointsHistory(Guid.NewGuid(), points, 0, "", DateTime.Now.AddDays(-1), RewardPointType.Standard)

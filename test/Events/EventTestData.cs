@@ -3,9 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using Volo.Abp.EventBus.Distributed;
-using Zaltavan.School.Common;
 using Zaltavan.School.Contacts;
-using Zaltavan.School.Students;
 
 namespace Zaltavan.School.Events;
 
@@ -19,10 +17,6 @@ internal static class EventTestData
     /// <summary>The outbox lines sent to the number ("+86" added when absent), as "TemplateID|param|param…".</summary>
     public static string[] Sms(this SchoolFixture fixture, string phoneNumber) =>
         fixture.OutboxLines(phoneNumber).Select(l => l.Split('\t')).Select(p => p[1] + "|" + p[2]).ToArray();
-
-    public static Student NewStudent(string name, string phoneNumber, Guid? appUserId = null, DateTime? checkInDate = null, Guid? classId = null) =>
-        new(Guid.NewGuid(), appUserId, null, null, classId, null, null, null, null, name, Gender.Male, StudentStatus.InSchool, true,
-            Guid.Empty, StudentProcessStatus.Completed, phoneNumber: phoneNumber, checkInDate: checkInDate, fullName: name);
 
     public static ContactPerson NewContact(Guid studentId, string phoneNumber, bool isPrimary = true) =>
         new(Guid.NewGuid(), "家长", null, "家长", ContactPersonType.Father, phoneNumber, null, isPrimary, 0) { StudentId = studentId };

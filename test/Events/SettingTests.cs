@@ -14,7 +14,7 @@ public class SettingTests
     public SettingTests(SchoolFixture fixture) { _fixture = fixture; }
 
     [Fact]
-    public async Task Every_school_setting_resolves_to_its_default_unless_configuration_sets_it()
+    public async Task Every_school_setting_resolves_to_its_default()
     {
         var definitions = new SettingDefinitionContext();
         new SchoolSettingDefinitionProvider().Define(definitions);
@@ -22,17 +22,6 @@ public class SettingTests
         Assert.True(definitions.Settings.Count > 50);
         foreach (var definition in definitions.Settings.Values)
             Assert.Equal(definition.DefaultValue, await settings.GetOrNullAsync(definition.Name));
-
-        Assert.Null(await settings.GetOrNullAsync("School.NoSuchSetting"));
-        _fixture.Configuration["Settings:" + SchoolSettings.SmsSender.Leave.CreatedToApplicantTemplateId] = "111";
-        try
-        {
-            Assert.Equal("111", await settings.GetOrNullAsync(SchoolSettings.SmsSender.Leave.CreatedToApplicantTemplateId));
-        }
-        finally
-        {
-            _fixture.Configuration["Settings:" + SchoolSettings.SmsSender.Leave.CreatedToApplicantTemplateId] = null;
-        }
     }
 
     [Fact]

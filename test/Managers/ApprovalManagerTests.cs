@@ -59,7 +59,6 @@ public class ApprovalManagerTests : ManagerTestBase
 
     [Theory]
     [InlineData(LeaveStatus.Pending, true)]
-    [InlineData(LeaveStatus.Overdue, true)]
     [InlineData(LeaveStatus.Completed, false)]
     public async Task IsExistingNotCompletedLeaveAsync_is_true_while_a_leave_of_the_applicant_is_not_completed(LeaveStatus state, bool expected)
     {

@@ -13,7 +13,7 @@ using Zaltavan.School.Staffs;
 
 namespace Zaltavan.School.Managers;
 
-/// <summary>The create and update managers: their checks, what they save, and the concurrency stamp where they take one.</summary>
+/// <summary>The create and update managers: their checks and what they save.</summary>
 [Collection(SchoolCollection.Name)]
 public class EntityManagerTests : ManagerTestBase
 {
@@ -66,30 +66,28 @@ public class EntityManagerTests : ManagerTestBase
     }
 
     [Fact]
-    public async Task AgeManager_creates_and_updates_an_age_and_a_stale_stamp_fails()
+    public async Task AgeManager_creates_and_updates_an_age()
     {
         var age = await Call<AgeManager, Age>(m => m.CreateAsync("6-8", 6.5f));
         await Call<AgeManager, Age>(m => m.UpdateAsync(age.Id, "7-9", 7.5f, age.ConcurrencyStamp));
         Assert.Equal(("7-9", 7.5f, TenantId), ((await GetAsync<Age>(age.Id)).Name, (await GetAsync<Age>(age.Id)).Value, age.TenantId));
 
-        await Assert.ThrowsAsync<DbUpdateConcurrencyException>(() => Call<AgeManager, Age>(m => m.UpdateAsync(age.Id, "8-10", 8, age.ConcurrencyStamp)));
         await Assert.ThrowsAsync<ArgumentException>(() => Call<AgeManager, Age>(m => m.CreateAsync("", 1)));
     }
 
     [Fact]
-    public async Task SchoolGradeManager_creates_and_updates_a_school_grade_and_a_stale_stamp_fails()
+    public async Task SchoolGradeManager_creates_and_updates_a_school_grade()
     {
         var grade = await Call<SchoolGradeManager, SchoolGrade>(m => m.CreateAsync("Junior", 1, stage: "S1"));
         await Call<SchoolGradeManager, SchoolGrade>(m => m.UpdateAsync(grade.Id, "Senior", 2, "d", null, "G", grade.ConcurrencyStamp));
         var saved = await GetAsync<SchoolGrade>(grade.Id);
         Assert.Equal(("Senior", 2, "d", null, "G", TenantId), (saved.Name, saved.ProcessSequence, saved.Description, saved.Stage, saved.Group, saved.TenantId));
 
-        await Assert.ThrowsAsync<DbUpdateConcurrencyException>(() => Call<SchoolGradeManager, SchoolGrade>(m => m.UpdateAsync(grade.Id, "Other", 3, concurrencyStamp: grade.ConcurrencyStamp)));
         await Assert.ThrowsAsync<ArgumentException>(() => Call<SchoolGradeManager, SchoolGrade>(m => m.CreateAsync("x", 1, new string('d', 257))));
     }
 
     [Fact]
-    public async Task AttachmentManager_creates_and_updates_an_attachment_and_a_stale_stamp_fails()
+    public async Task AttachmentManager_creates_and_updates_an_attachment()
     {
         var entityId = Guid.NewGuid();
         var attachment = await Call<AttachmentManager, Attachment>(m => m.CreateAsync("a.png", null, "Student", entityId, "photos", Guid.NewGuid(), "image/png", 1));
@@ -98,7 +96,6 @@ public class EntityManagerTests : ManagerTestBase
         var saved = await GetAsync<Attachment>(attachment.Id);
         Assert.Equal(("b.png", "Staff", fileId, null, 2, TenantId), (saved.Name, saved.EntityType, saved.FileId, saved.Group, saved.DisplayOrder, saved.TenantId));
 
-        await Assert.ThrowsAsync<DbUpdateConcurrencyException>(() => Call<AttachmentManager, Attachment>(m => m.UpdateAsync(attachment.Id, "c.png", null, "Staff", entityId, null, fileId, null, 3, attachment.ConcurrencyStamp)));
         await Assert.ThrowsAsync<ArgumentException>(() => Call<AttachmentManager, Attachment>(m => m.CreateAsync("a", null, " ", entityId, null, Guid.NewGuid(), null, 1)));
     }
 

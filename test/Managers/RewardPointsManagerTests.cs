@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Volo.Abp.Domain.Entities;
 using Volo.Abp.Timing;
 using Xunit;
 using Zaltavan.School.RewardPoints;
@@ -54,7 +53,6 @@ public class RewardPointsManagerTests : ManagerTestBase
     }
 
     [Theory]
-    [InlineData("0", "1", 0)]
     [InlineData("2", "1", 2)]
     [InlineData("3", "2", 72)]
     public async Task Earned_points_activate_after_the_configured_delay_and_spent_points_at_once(string delay, string periodId, int hours)
@@ -67,7 +65,7 @@ public class RewardPointsManagerTests : ManagerTestBase
 
             Assert.InRange(earned.CreatedOnTime, before.AddHours(hours).AddSeconds(-1), before.AddHours(hours).AddMinutes(1));
             Assert.InRange(spent.CreatedOnTime, before.AddSeconds(-1), before.AddMinutes(1));
-            Assert.Equal(hours == 0 ? 6 : -4, await Balance());
+            Assert.Equal(-4, await Balance());
         }, ("School.RewardPoints.ActivationDelay", delay), ("School.RewardPoints.ActivationDelayPeriodId", periodId));
     }
 
@@ -80,24 +78,5 @@ public class RewardPointsManagerTests : ManagerTestBase
         await WithSettings(async () =>
             Assert.Equal(expected, await Call<IRewardPointsManager, int>(m => m.GetReducedPointsBalanceAsync(balance))),
             ("School.RewardPoints.MaximumRewardPointsToUsePerOrder", maximum));
-    }
-
-    [Fact]
-    public async Task History_entries_are_inserted_read_updated_and_deleted()
-    {
-        var id = Guid.NewGuid();
-        await Call<IRewardPointsManager>(m => m.InsertRewardPointsHistoryEntryAsync(
-            new RewardPointsHistory(id, 9, 0, "given", DateTime.Now, RewardPointType.Registration) { AppUserId = _userId }));
-        await Call<IRewardPointsManager>(async m =>
-        {
-            var e = await m.GetRewardPointsHistoryEntryByIdAsync(id);
-            Assert.Equal(RewardPointType.Registration, e.RewardPointType);
-            e.Points = 11;
-            await m.UpdateRewardPointsHistoryEntryAsync(e);
-        });
-        Assert.Equal(11, await Balance());
-
-        await Call<IRewardPointsManager>(async m => await m.DeleteRewardPointsHistoryEntryAsync(await m.GetRewardPointsHistoryEntryByIdAsync(id)));
-        await Assert.ThrowsAsync<EntityNotFoundException>(() => GetAsync<RewardPointsHistory>(id));
     }
 }

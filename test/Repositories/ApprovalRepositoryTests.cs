@@ -4,6 +4,7 @@ using Volo.Abp.Identity;
 using Xunit;
 using Zaltavan.School.Approvals;
 using static Zaltavan.School.Repositories.RepositoryTestData;
+using static Zaltavan.School.SchoolFixture;
 
 namespace Zaltavan.School.Repositories;
 
@@ -29,7 +30,7 @@ public class ApprovalRepositoryTests
             NewLeave(leaveId, "QJ20240301001", userId),
             NewLeave(strayLeaveId, "QJ20240301002", Guid.NewGuid()),
             new LeaveChange(Guid.NewGuid(), default, default, begin) { LeaveId = leaveId },
-            NewStudent(studentId, "Zhang Wei"),
+            NewStudent("Zhang Wei", id: studentId),
             new LeaveSchool(leaveSchoolId, "LX20240301001", default, begin, default, "moving", "none", "8812") { StudentId = studentId },
             new Approver(approverId, default, default, "agreed", "step 1", leaveId, userId),
             new ApprovalRecord(recordId, "approved", "fine", approverId) { ApproverId = approverId },

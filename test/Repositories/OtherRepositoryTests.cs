@@ -8,6 +8,7 @@ using Zaltavan.School.Grades;
 using Zaltavan.School.RewardPoints;
 using Zaltavan.School.Schools;
 using static Zaltavan.School.Repositories.RepositoryTestData;
+using static Zaltavan.School.SchoolFixture;
 
 namespace Zaltavan.School.Repositories;
 
@@ -31,7 +32,7 @@ public class OtherRepositoryTests
         Guid wayId = way.Id, statusId = status.Id;
         await _fixture.SeedAsync(tenantA, () => new object[]
         {
-            NewStudent(studentId, "Zhang Wei"),
+            NewStudent("Zhang Wei", id: studentId),
             new Follow(followId, "called the mother", day, "web form", default, default, day.AddDays(7)) { FollowUpWayId = wayId, FollowStatusId = statusId, StudentId = studentId },
             new Follow(Guid.NewGuid(), "called again", day.AddDays(1), "web form", default, default),
             new Comment(commentId, "Note", "call back next week") { FollowId = followId },

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Xunit;
 using Zaltavan.School.Referrals;
 using static Zaltavan.School.Repositories.RepositoryTestData;
+using static Zaltavan.School.SchoolFixture;
 
 namespace Zaltavan.School.Repositories;
 
@@ -22,7 +23,7 @@ public class ReferralRepositoryTests
         await _fixture.SeedAsync(tenantA, () => new object[]
         {
             new ReferralCategory(categoryId, "Friend", "fr", "Bring a friend", "F1", null, default, true, 1),
-            NewStudent(studentId, "Zhang Wei"),
+            NewStudent("Zhang Wei", id: studentId),
             new Referral(referralId, 100m, day, 2.5f, studentId, "came with Li", null, categoryId, default, "Spring referral"),
             new Referral(Guid.NewGuid(), 50m, day, 1f, null, null, null, null, default, "Spring walk-in"),
             new ReferralSettlement(settlementId, 100m, "JS20240401001", default, null, referralId),

@@ -15,6 +15,7 @@ using Zaltavan.School.SchoolGrades;
 using Zaltavan.School.Staffs;
 using Zaltavan.School.Students;
 using static Zaltavan.School.Repositories.RepositoryTestData;
+using static Zaltavan.School.SchoolFixture;
 
 namespace Zaltavan.School.Repositories;
 
@@ -142,8 +143,8 @@ public class RepositoryRuleTests
         Guid structureId = Guid.NewGuid(), payUnitId = Guid.NewGuid(), linkId = Guid.NewGuid();
         await _fixture.SeedAsync(tenant, () => new object[]
         {
-            NewStudent(studentId, "Zhang Wei", "S1"),
-            NewStudent(Guid.NewGuid(), "Wang Fang", "S2"),
+            NewStudent("Zhang Wei", id: studentId, serialNumber: "S1"),
+            NewStudent("Wang Fang", serialNumber: "S2"),
             new LeaveSchool(leaveSchoolId, "LX1", default, new DateTime(2024, 5, 1), default, "r", "r", "c") { StudentId = studentId },
             new ContactPerson(contactId, "Mei", null, null, default, null, null, true, 1) { StudentId = studentId },
             new PayStructure(structureId, "Standard", "Standard", "std", null, 1),

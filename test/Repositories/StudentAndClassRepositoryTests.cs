@@ -5,6 +5,7 @@ using Zaltavan.School.Classes;
 using Zaltavan.School.Staffs;
 using Zaltavan.School.Students;
 using static Zaltavan.School.Repositories.RepositoryTestData;
+using static Zaltavan.School.SchoolFixture;
 
 namespace Zaltavan.School.Repositories;
 
@@ -28,12 +29,12 @@ public class StudentAndClassRepositoryTests
             new Class(Guid.NewGuid(), "Lotus", "C02", "Lotus class", null, true, 2),
             new Staff(staffId, null, null, "Li Lei", default, false),
             new ClassStaff(classStaffId, classId, staffId, true, false, false, 1),
-            NewStudent(zhangId, "Zhang Wei", "S2024001", classId, termId: Guid.NewGuid()),
-            NewStudent(wangId, "Wang Fang", "S2024002"),
+            NewStudent("Zhang Wei", id: zhangId, serialNumber: "S2024001", classId: classId, termId: Guid.NewGuid()),
+            NewStudent("Wang Fang", id: wangId, serialNumber: "S2024002"),
             new StudentClass(Guid.NewGuid(), zhangId, classId, true, "new", null, null, true, 1),
             new StudentClass(Guid.NewGuid(), wangId, classId, false, "new", null, null, true, 2),
         });
-        await _fixture.SeedAsync(tenantB, () => new object[] { NewStudent(Guid.NewGuid(), "Zhang Wei", "S2024001") });
+        await _fixture.SeedAsync(tenantB, () => new object[] { NewStudent("Zhang Wei", serialNumber: "S2024001") });
 
         await _fixture.WithUnitOfWorkAsync(tenantA, async sp =>
         {
