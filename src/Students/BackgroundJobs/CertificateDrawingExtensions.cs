@@ -19,7 +19,10 @@ public static class CertificateDrawingExtensions
     public static IImageProcessingContext ApplyScalingWaterMark(this IImageProcessingContext context,
         Font font, string text, Color color, float padding, bool wordWrap)
     {
-        if (string.IsNullOrEmpty(text)) return context;
+        if (string.IsNullOrEmpty(text))
+        {
+            return context;
+        }
         var size = context.GetCurrentSize();
         var targetWidth = Math.Max(size.Width - padding * 2, 1);
         if (!wordWrap)
@@ -44,11 +47,17 @@ public static class CertificateDrawingExtensions
 
     /// <summary>The issuing authority, from the left offset to the right edge, above the issue date.</summary>
     public static IImageProcessingContext ApplyIssuingAuthority(this IImageProcessingContext context,
-        Font font, string text, Color color, float padding) => ApplyRightColumnLine(context, font, text, color, padding, 0.66f);
+        Font font, string text, Color color, float padding)
+    {
+        return ApplyRightColumnLine(context, font, text, color, padding, 0.66f);
+    }
 
     /// <summary>The issue date, from the left offset to the right edge, below the issuing authority.</summary>
     public static IImageProcessingContext ApplyIssueDate(this IImageProcessingContext context,
-        Font font, string text, Color color, float padding) => ApplyRightColumnLine(context, font, text, color, padding, 0.72f);
+        Font font, string text, Color color, float padding)
+    {
+        return ApplyRightColumnLine(context, font, text, color, padding, 0.72f);
+    }
 
     /// <summary>Draws the stamp, scaled to fit a square of the padding's side, in the lower right corner.</summary>
     public static IImageProcessingContext ApplyScalingWaterMarkImage(this IImageProcessingContext context, Image image, float padding)
@@ -63,7 +72,10 @@ public static class CertificateDrawingExtensions
     private static IImageProcessingContext ApplyRightColumnLine(IImageProcessingContext context,
         Font font, string text, Color color, float padding, float top)
     {
-        if (string.IsNullOrEmpty(text)) return context;
+        if (string.IsNullOrEmpty(text))
+        {
+            return context;
+        }
         var size = context.GetCurrentSize();
         var width = Math.Max(size.Width - padding - size.Width * 0.05f, 1);
         var line = TextMeasurer.MeasureSize(text, new TextOptions(font));

@@ -16,13 +16,22 @@ public static class CertificateNumberExtensions
         return string.Concat(number.ToString().Select(c => char.IsDigit(c) ? Digits[c - '0'] : c));
     }
 
-    public static string MonthToUpper(this int month) => ToChineseUnder100(month);
+    public static string MonthToUpper(this int month)
+    {
+        return ToChineseUnder100(month);
+    }
 
-    public static string DayToUpper(this int day) => ToChineseUnder100(day);
+    public static string DayToUpper(this int day)
+    {
+        return ToChineseUnder100(day);
+    }
 
     private static string ToChineseUnder100(int value)
     {
-        if (value < 10) return Digits[value].ToString();
+        if (value < 10)
+        {
+            return Digits[value].ToString();
+        }
         var tens = value / 10 == 1 ? "十" : Digits[value / 10] + "十";
         return value % 10 == 0 ? tens : tens + Digits[value % 10];
     }
