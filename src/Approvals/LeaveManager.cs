@@ -34,10 +34,11 @@ public class LeaveManager : DomainService, ILeaveManager
     public virtual async Task<string> GetNewSerialNumberAsync([CanBeNull] Guid? tenantId)
     {
         // 查询最后一条请假单记录
+        using var tenantScope = CurrentTenant.Change(tenantId);
         var queryable = (await _leaveRepository.GetQueryableAsync())
                 .Where(l => l.CreationTime >= Clock.Now.Date);
         // The newest row by CreationTime supplies the counter, not the highest number text. Only
-        // rows created since the start of today by Clock are considered.
+        // the given tenant's rows created since the start of today by Clock are considered.
         queryable = queryable.OrderByDescending(l => l.CreationTime);
         var entity = await AsyncExecuter.FirstOrDefaultAsync(queryable);
 

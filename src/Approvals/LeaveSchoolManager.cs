@@ -31,10 +31,11 @@ public class LeaveSchoolManager : DomainService, ILeaveSchoolManager
     public virtual async Task<string> GetNewSerialNumberAsync([CanBeNull] Guid? tenantId)
     {
         // 查询最后一条出校单记录
+        using var tenantScope = CurrentTenant.Change(tenantId);
         var queryable = (await _leaveSchoolRepository.GetQueryableAsync())
                 .Where(l => l.CreationTime >= Clock.Now.Date);
-        // The newest exit pass created today by Clock supplies the counter. This sequence uses its
-        // own repository, separate from leave numbers.
+        // The given tenant's newest exit pass created today by Clock supplies the counter. This
+        // sequence uses its own repository, separate from leave numbers.
         queryable = queryable.OrderByDescending(l => l.CreationTime);
         var entity = await AsyncExecuter.FirstOrDefaultAsync(queryable);
 

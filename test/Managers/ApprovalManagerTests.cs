@@ -43,6 +43,10 @@ public class ApprovalManagerTests : ManagerTestBase
         await Add(today + "0050", Now.AddSeconds(-2));
         await Add(today + "0041", Now.AddSeconds(-1));
         Assert.Equal(today + "0042", await NewNumber());
+        // The given tenant counts, not the caller's (here the host).
+        Assert.Equal(today + "0042", await Fixture.WithUnitOfWorkAsync(null, sp => leaveSchool
+            ? sp.GetRequiredService<ILeaveSchoolManager>().GetNewSerialNumberAsync(TenantId)
+            : sp.GetRequiredService<ILeaveManager>().GetNewSerialNumberAsync(TenantId)));
     }
 
     [Fact]
