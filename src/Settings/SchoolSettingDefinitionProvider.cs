@@ -171,7 +171,8 @@ public class SchoolSettingDefinitionProvider : SettingDefinitionProvider
                 "YOUR_TENCENT_CLOUD_SECRET_KEY",
                 L("DefaultSecretKey"),
                 null,
-                isVisibleToClients: false
+                isVisibleToClients: false,
+                isEncrypted: true
             ),
             new SettingDefinition("Sms.TencentCloud.DefaultSmsSdkAppid",
                 "YOUR_SMS_SDK_APP_ID",
