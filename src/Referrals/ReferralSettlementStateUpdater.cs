@@ -121,6 +121,14 @@ public class ReferralSettlementStateUpdater :
                     _logger.LogInformation($"Tenant {eventData.TenantId}, update referral {eventData.ReferralId} settlement state to {SettlementStatus.SettledInFull} on {DateTime.Now} when update the settlement, cumulativeSettlementAmount {cumulativeSettlementAmount}, maximumSettlementAmount {maximumSettlementAmount}");
                 }                
             }
+            else if (cumulativeSettlementAmount == decimal.Zero)
+            {
+                if (referral.SettlementState != SettlementStatus.Closed)
+                {
+                    await _referralManager.UpdateSettlementStateAsync(eventData.TenantId, eventData.ReferralId, SettlementStatus.NotSettled);
+                    _logger.LogInformation($"Tenant {eventData.TenantId}, update referral {eventData.ReferralId} settlement state to {SettlementStatus.NotSettled} on {DateTime.Now} when update the settlement, cumulativeSettlementAmount {cumulativeSettlementAmount}, maximumSettlementAmount {maximumSettlementAmount}");
+                }
+            }
                        
         }
     }
@@ -137,8 +145,7 @@ public class ReferralSettlementStateUpdater :
             var referral = await _referralRepository.GetAsync(eventData.ReferralId);
             var cumulativeSettlementAmount = Math.Round(await _referralSettlementManager.GetReferralCumulativeSettlementAmountAsync(eventData.TenantId, eventData.ReferralId), magnitudeDecimalPlace);
             var maximumSettlementAmount = Math.Round((decimal)(referral.BasicAmount * (decimal)(referral.Point / 100d)), magnitudeDecimalPlace);
-            // If deletion brings the total down to zero, no branch matches and the state is left
-            // as it was.
+            // If deletion brings the total down to zero, the referral goes back to NotSettled.
             if (cumulativeSettlementAmount > decimal.Zero && cumulativeSettlementAmount < maximumSettlementAmount)
             {
                 if (referral.SettlementState != SettlementStatus.Closed)
@@ -154,6 +161,14 @@ public class ReferralSettlementStateUpdater :
                     await _referralManager.UpdateSettlementStateAsync(eventData.TenantId, eventData.ReferralId, SettlementStatus.SettledInFull);
                     _logger.LogInformation($"Tenant {eventData.TenantId}, update referral {eventData.ReferralId} settlement state to {SettlementStatus.SettledInFull} on {DateTime.Now} when delete the settlement, cumulativeSettlementAmount {cumulativeSettlementAmount}, maximumSettlementAmount {maximumSettlementAmount}");
                 }                
+            }
+            else if (cumulativeSettlementAmount == decimal.Zero)
+            {
+                if (referral.SettlementState != SettlementStatus.Closed)
+                {
+                    await _referralManager.UpdateSettlementStateAsync(eventData.TenantId, eventData.ReferralId, SettlementStatus.NotSettled);
+                    _logger.LogInformation($"Tenant {eventData.TenantId}, update referral {eventData.ReferralId} settlement state to {SettlementStatus.NotSettled} on {DateTime.Now} when delete the settlement, cumulativeSettlementAmount {cumulativeSettlementAmount}, maximumSettlementAmount {maximumSettlementAmount}");
+                }
             }
             
         }

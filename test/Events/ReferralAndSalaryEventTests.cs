@@ -20,6 +20,8 @@ public class ReferralAndSalaryEventTests
     [InlineData("Created", SettlementStatus.NotSettled, 50, SettlementStatus.SettlementInProgress)]
     [InlineData("Updated", SettlementStatus.SettlementInProgress, 150, SettlementStatus.SettledInFull)]
     [InlineData("Deleted", SettlementStatus.SettledInFull, 100, SettlementStatus.SettlementInProgress)]
+    [InlineData("Updated", SettlementStatus.SettlementInProgress, 0, SettlementStatus.NotSettled)]
+    [InlineData("Deleted", SettlementStatus.SettledInFull, 0, SettlementStatus.NotSettled)]
     [InlineData("Created", SettlementStatus.Closed, 150, SettlementStatus.Closed)]
     [InlineData("Created", SettlementStatus.SettlementInProgress, 7200, SettlementStatus.SettledInFull, 100000, 7.2)]
     public async Task Referral_settlement_events_set_the_settlement_state_from_the_completed_total(
