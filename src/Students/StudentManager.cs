@@ -336,6 +336,11 @@ namespace Zaltavan.School.Students
                 //处理清除离班的学生班级
                 foreach (var item in cancelledClasses)
                 {
+                    var studentClass = await _studentClassRepository.GetAsync(item.Id);
+
+                    studentClass.IsActive = false;
+                    updatingStudentClasses.Add(studentClass);
+
                     //添加离班学生班级历史记录
                     var studentClassHistory = new StudentClassHistory(
                         GuidGenerator.Create(),

@@ -156,7 +156,7 @@ public class StudentManagerTests : ManagerTestBase
     }
 
     [Fact]
-    public async Task SetClassesAsync_activates_assigned_memberships_and_records_joins_and_leaves()
+    public async Task SetClassesAsync_activates_assigned_and_deactivates_cancelled_memberships_and_records_joins_and_leaves()
     {
         var student = await AddStudent();
         var (joined, left) = await InUow(async sp => (
@@ -166,6 +166,7 @@ public class StudentManagerTests : ManagerTestBase
         await Call<IStudentManager>(m => m.SetClassesAsync(TenantId, student, new List<StudentClass> { joined }, new List<StudentClass> { left }));
 
         Assert.True((await GetAsync<StudentClass>(joined.Id)).IsActive);
+        Assert.False((await GetAsync<StudentClass>(left.Id)).IsActive);
         var histories = await InUow(async sp => await sp.GetRequiredService<IRepository<StudentClassHistory, Guid>>().GetListAsync());
         Assert.Equal(2, histories.Count);
         Assert.Contains(histories, h => (h.ClassId, h.ChangeType, h.Reason, h.StudentId, h.TenantId) == (joined.ClassId, StudentClassChangeType.Join, "new", student.Id, TenantId));
