@@ -20,12 +20,11 @@ public class TempFileCacheManager : ITempFileCacheManager, ITransientDependency
 
     public async Task SetFileAsync(string token, byte[] content)
     {
-        // GetOrAdd keeps any entry already stored under the token, so a reused token leaves the
-        // old content and its expiry in place. New entries expire ten minutes after being set,
-        // whether or not they are read.
-        await _cache.GetOrAddAsync(token,
-            () => Task.FromResult(content),
-            () => new DistributedCacheEntryOptions
+        // Set replaces any entry already stored under the token, content and expiry alike.
+        // Entries expire ten minutes after being set, whether or not they are read.
+        await _cache.SetAsync(token,
+            content,
+            new DistributedCacheEntryOptions
             {
                 AbsoluteExpiration = DateTimeOffset.Now.AddMinutes(10)
             });

@@ -19,7 +19,7 @@ public interface IDistributedCache<TCacheItem, TCacheKey>
     TCacheItem Get(TCacheKey key);
     Task<TCacheItem> GetAsync(TCacheKey key);
     TCacheItem GetOrAdd(TCacheKey key, Func<TCacheItem> factory, Func<DistributedCacheEntryOptions> optionsFactory = null);
-    Task<TCacheItem> GetOrAddAsync(TCacheKey key, Func<Task<TCacheItem>> factory, Func<DistributedCacheEntryOptions> optionsFactory = null);
+    Task SetAsync(TCacheKey key, TCacheItem value, DistributedCacheEntryOptions options = null);
     void Remove(TCacheKey key);
 }
 
@@ -61,17 +61,8 @@ public class DistributedCache<TCacheItem, TCacheKey> : IDistributedCache<TCacheI
         return item;
     }
 
-    public virtual async Task<TCacheItem> GetOrAddAsync(TCacheKey key, Func<Task<TCacheItem>> factory, Func<DistributedCacheEntryOptions> optionsFactory = null)
-    {
-        var item = await GetAsync(key);
-        if (item != null)
-        {
-            return item;
-        }
-        item = await factory();
-        await Cache.SetAsync(NormalizeKey(key), JsonSerializer.SerializeToUtf8Bytes(item), optionsFactory?.Invoke() ?? new DistributedCacheEntryOptions());
-        return item;
-    }
+    public virtual Task SetAsync(TCacheKey key, TCacheItem value, DistributedCacheEntryOptions options = null) =>
+        Cache.SetAsync(NormalizeKey(key), JsonSerializer.SerializeToUtf8Bytes(value), options ?? new DistributedCacheEntryOptions());
 
     public virtual void Remove(TCacheKey key) => Cache.Remove(NormalizeKey(key));
 }

@@ -18,13 +18,13 @@ public class TempFileCacheManagerTests
     private sealed class LaterClock(TimeSpan offset) : ISystemClock { public DateTimeOffset UtcNow => DateTimeOffset.UtcNow + offset; }
 
     [Fact]
-    public async Task A_file_set_under_a_token_is_read_back_and_a_reused_token_keeps_the_first_content()
+    public async Task A_file_set_under_a_token_is_read_back_and_a_reused_token_takes_the_new_content()
     {
         var token = Guid.NewGuid().ToString("N");
         await _fixture.Get<ITempFileCacheManager>().SetFileAsync(token, new byte[] { 1, 2, 3 });
         await _fixture.Get<ITempFileCacheManager>().SetFileAsync(token, new byte[] { 9 });
 
-        Assert.Equal(new byte[] { 1, 2, 3 }, await _fixture.Get<ITempFileCacheManager>().GetFileAsync(token));
+        Assert.Equal(new byte[] { 9 }, await _fixture.Get<ITempFileCacheManager>().GetFileAsync(token));
         Assert.Null(await _fixture.Get<ITempFileCacheManager>().GetFileAsync(Guid.NewGuid().ToString("N")));
     }
 
