@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Zaltavan.School.Staffs;
 using Volo.Abp.Data;
+using Volo.Abp.Domain.Entities;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Domain.Services;
 using Volo.Abp.EventBus.Distributed;
@@ -44,7 +45,8 @@ public class StaffPayStructureManager : DomainService
     {
         var query = (await _staffPayStructureRepository.GetQueryableAsync()).Where(x => x.Id == id);
 
-        var staffPayStructure = await AsyncExecuter.FirstOrDefaultAsync(query);
+        var staffPayStructure = await AsyncExecuter.FirstOrDefaultAsync(query)
+            ?? throw new EntityNotFoundException(typeof(StaffPayStructure), id);
         staffPayStructure.StaffId = staffId;
         staffPayStructure.PayStructureId = payStructureId;
         staffPayStructure.BeginDate = beginDate;

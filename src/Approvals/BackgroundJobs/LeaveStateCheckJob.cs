@@ -137,7 +137,7 @@ public class LeaveStateCheckJob : AsyncBackgroundJob<LeaveStateCheckJobArgs>, IT
                             EndTime = leave.EndTime,
                             DueTime = _clock.Now,
                             Duration = (_clock.Now - leave.EndTime).TotalHours,
-                            DurationLocalizedName = (_clock.Now - leave.EndTime).TotalHours > 1 ? _localizer["XhourXminute", ((int)(_clock.Now - leave.EndTime).TotalHours).ToString(), (_clock.Now - leave.EndTime).Minutes.ToString()] : _localizer["Xminute", (_clock.Now - leave.EndTime).TotalMinutes.ToString()],
+                            DurationLocalizedName = (_clock.Now - leave.EndTime).TotalHours > 1 ? _localizer["XhourXminute", ((int)(_clock.Now - leave.EndTime).TotalHours).ToString(), (_clock.Now - leave.EndTime).Minutes.ToString()] : _localizer["Xminute", (_clock.Now - leave.EndTime).TotalMinutes.ToString("N0")],
                             CreatorUserId = null,
                             ClosedTime = leave.ClosedTime,
                         });
@@ -179,7 +179,7 @@ public class LeaveStateCheckJob : AsyncBackgroundJob<LeaveStateCheckJobArgs>, IT
                         BeginTime = leave.BeginTime,
                         EndTime = leave.EndTime,
                         Duration = (leave.EndTime - leave.BeginTime).TotalHours,
-                        DurationLocalizedName = (leave.EndTime - leave.BeginTime).TotalHours > 1 ? _localizer["XhourXminute", ((int)(leave.EndTime - leave.BeginTime).TotalHours).ToString(), (leave.EndTime - leave.BeginTime).Minutes.ToString()] : _localizer["Xminute", (leave.EndTime - leave.BeginTime).TotalMinutes.ToString()],
+                        DurationLocalizedName = (leave.EndTime - leave.BeginTime).TotalHours > 1 ? _localizer["XhourXminute", ((int)(leave.EndTime - leave.BeginTime).TotalHours).ToString(), (leave.EndTime - leave.BeginTime).Minutes.ToString()] : _localizer["Xminute", (leave.EndTime - leave.BeginTime).TotalMinutes.ToString("N0")],
                         CreatorUserId = null,
                         ClosedTime = leave.ClosedTime,
                     });
