@@ -151,9 +151,9 @@ namespace Zaltavan.School.Notifications
                     {
                         for (int i = 0; i < contactPeoplePhoneNumbers.Count; i++)
                         {
-                            // A number without the +86 prefix gets it prepended. One that already
-                            // starts with it is left unchanged, so "138..." becomes "+86138...".
-                            if (!contactPeoplePhoneNumbers[i].StartsWith("+86"))
+                            // A number without a "+" country code gets +86 prepended. One that
+                            // already has one is left unchanged, so "138..." becomes "+86138...".
+                            if (!contactPeoplePhoneNumbers[i].StartsWith("+"))
                             {
                                 contactPeoplePhoneNumbers[i] = "+86" + contactPeoplePhoneNumbers[i];
                             }
@@ -164,6 +164,8 @@ namespace Zaltavan.School.Notifications
                             // TemplateParamSet properties carry the content.
                             var smsMessage = new SmsMessage(contactPersonPhoneNumber, "placeholder");
                             smsMessage.Properties.Add("TemplateID", templateId);
+                            smsMessage.Properties.Add(nameof(AbpTencentCloudCommonOptions), commonOptions);
+                            smsMessage.Properties.Add(nameof(AbpTencentCloudSmsOptions), smsOptions);
                             // Parameters are positional and must match the template's
                             // placeholders: student name, follow status, record text, send time.
                             // The time uses server local time as "MM/dd HH:mm".

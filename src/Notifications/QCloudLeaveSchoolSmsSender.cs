@@ -174,9 +174,9 @@ namespace Zaltavan.School.Notifications
                     // below.
                     if (smsSenderEnabled && !string.IsNullOrEmpty(phoneNumber) && eventData.IsSendSmsToApplicant)
                     {
-                        // Numbers without the +86 prefix get it prepended. Numbers that already
-                        // have it are left as they are.
-                        if (!phoneNumber.StartsWith("+86"))
+                        // Numbers without a "+" country code get +86 prepended. Numbers that
+                        // already have one are left as they are.
+                        if (!phoneNumber.StartsWith("+"))
                         {
                             phoneNumber = "+86" + phoneNumber;
                         }
@@ -185,6 +185,8 @@ namespace Zaltavan.School.Notifications
                         // parameters define the message.
                         var smsMessage = new SmsMessage(phoneNumber, "placeholder");
                         smsMessage.Properties.Add("TemplateID", templateId);
+                        smsMessage.Properties.Add(nameof(AbpTencentCloudCommonOptions), commonOptions);
+                        smsMessage.Properties.Add(nameof(AbpTencentCloudSmsOptions), smsOptions);
                         // Positional parameters: name, check-in date as "yyyy/MM/dd" (null if the
                         // student has none), study days.
                         smsMessage.Properties.Add("TemplateParamSet", new string[] { applicantFullName, checkinDate?.ToString("yyyy/MM/dd"), studyDays.ToString() });
@@ -208,7 +210,7 @@ namespace Zaltavan.School.Notifications
                     {
                         for (int i = 0; i < contactPeoplePhoneNumbers.Count; i++)
                         {
-                            if (!contactPeoplePhoneNumbers[i].StartsWith("+86"))
+                            if (!contactPeoplePhoneNumbers[i].StartsWith("+"))
                             {
                                 contactPeoplePhoneNumbers[i] = "+86" + contactPeoplePhoneNumbers[i];
                             }
@@ -219,6 +221,8 @@ namespace Zaltavan.School.Notifications
 
                             var smsMessage = new SmsMessage(contactPersonPhoneNumber, "placeholder");
                             smsMessage.Properties.Add("TemplateID", toContactsTemplateId);
+                            smsMessage.Properties.Add(nameof(AbpTencentCloudCommonOptions), commonOptions);
+                            smsMessage.Properties.Add(nameof(AbpTencentCloudSmsOptions), smsOptions);
                             // Five positional parameters, with the name repeated in slots one and
                             // four: name, check-in date, study days, name, checkout as "MM/dd".
                             smsMessage.Properties.Add("TemplateParamSet", new string[] { applicantFullName, checkinDate?.ToString("yyyy/MM/dd"), studyDays.ToString(), applicantFullName, eventData.CheckoutTime.ToString("MM/dd") });
@@ -324,13 +328,15 @@ namespace Zaltavan.School.Notifications
                     // event flag set.
                     if (smsSenderEnabled && !string.IsNullOrEmpty(phoneNumber) && eventData.IsSendSmsToApplicant)
                     {
-                        if (!phoneNumber.StartsWith("+86"))
+                        if (!phoneNumber.StartsWith("+"))
                         {
                             phoneNumber = "+86" + phoneNumber;
                         }
 
                         var smsMessage = new SmsMessage(phoneNumber, "placeholder");
                         smsMessage.Properties.Add("TemplateID", templateId);
+                        smsMessage.Properties.Add(nameof(AbpTencentCloudCommonOptions), commonOptions);
+                        smsMessage.Properties.Add(nameof(AbpTencentCloudSmsOptions), smsOptions);
                         // Same parameter order as the created handler: name, check-in date, study
                         // days.
                         smsMessage.Properties.Add("TemplateParamSet", new string[] { applicantFullName, checkinDate?.ToString("yyyy/MM/dd"), studyDays.ToString() });
@@ -350,7 +356,7 @@ namespace Zaltavan.School.Notifications
                     {
                         for (int i = 0; i < contactPeoplePhoneNumbers.Count; i++)
                         {
-                            if (!contactPeoplePhoneNumbers[i].StartsWith("+86"))
+                            if (!contactPeoplePhoneNumbers[i].StartsWith("+"))
                             {
                                 contactPeoplePhoneNumbers[i] = "+86" + contactPeoplePhoneNumbers[i];
                             }
@@ -360,6 +366,8 @@ namespace Zaltavan.School.Notifications
                         {
                             var smsMessage = new SmsMessage(contactPersonPhoneNumber, "placeholder");
                             smsMessage.Properties.Add("TemplateID", toContactsTemplateId);
+                            smsMessage.Properties.Add(nameof(AbpTencentCloudCommonOptions), commonOptions);
+                            smsMessage.Properties.Add(nameof(AbpTencentCloudSmsOptions), smsOptions);
                             // Positional parameters: name, check-in date, study days, name again,
                             // checkout as "MM/dd".
                             smsMessage.Properties.Add("TemplateParamSet", new string[] { applicantFullName, checkinDate?.ToString("yyyy/MM/dd"), studyDays.ToString(), applicantFullName, eventData.CheckoutTime.ToString("MM/dd") });

@@ -153,14 +153,16 @@ public class QCloudLeaveSmsSender :
                 if (smsSenderEnabled && !string.IsNullOrEmpty(phoneNumber))
                 {
                     // Numbers are sent in international form. A stored number like "12345" becomes
-                    // "+8612345", while one that already starts with "+86" is left unchanged.
-                    if (!phoneNumber.StartsWith("+86"))
+                    // "+8612345", while one that already starts with "+" is left unchanged.
+                    if (!phoneNumber.StartsWith("+"))
                     {
                         phoneNumber = "+86" + phoneNumber;
                     }
 
                     var message = new SmsMessage(phoneNumber, "placeholder");
                     message.Properties.Add("TemplateID", applicantTemplateId);
+                    message.Properties.Add(nameof(AbpTencentCloudCommonOptions), cloudCommonOptions);
+                    message.Properties.Add(nameof(AbpTencentCloudSmsOptions), smsOptions);
                     // The order of these values must match the placeholder order of the configured
                     // template: name, reason, leave type, begin, end, duration. Times are
                     // formatted as month/day hour:minute, so 3 May 14:05 becomes "05/03 14:05".
@@ -178,10 +180,10 @@ public class QCloudLeaveSmsSender :
                 if (smsSenderEnabled && contactPeoplePhoneNumbers.Count > 0)
                 {
                     // Prefixing happens in place, before the send loop, so every contact number is
-                    // in "+86" form when the message is built.
+                    // in international form when the message is built.
                     for (int i = 0; i < contactPeoplePhoneNumbers.Count; i++)
                     {
-                        if (!contactPeoplePhoneNumbers[i].StartsWith("+86"))
+                        if (!contactPeoplePhoneNumbers[i].StartsWith("+"))
                             contactPeoplePhoneNumbers[i] = "+86" + contactPeoplePhoneNumbers[i];
                     }
 
@@ -190,6 +192,8 @@ public class QCloudLeaveSmsSender :
                         //发给主联系人
                         var message = new SmsMessage(contactPersonPhoneNumber, "placeholder");
                         message.Properties.Add("TemplateID", toContactsTemplateId);
+                        message.Properties.Add(nameof(AbpTencentCloudCommonOptions), cloudCommonOptions);
+                        message.Properties.Add(nameof(AbpTencentCloudSmsOptions), smsOptions);
                         // The parameters and their order are kept identical to the applicant
                         // message above, so both templates must accept the same six values.
                         message.Properties.Add("TemplateParamSet", new string[] { applicantFullName!, eventData.Reason, eventData.LeaveTypeLocalizedName!, eventData.BeginTime.ToString("MM/dd HH:mm"), eventData.EndTime.ToString("MM/dd HH:mm"), eventData.DurationLocalizedName! });
@@ -263,13 +267,15 @@ public class QCloudLeaveSmsSender :
                 var applicantTemplateId = await _settingProvider.GetOrNullAsync("School.SmsSender.Leave.ExtendedToApplicantTemplateId");
                 if (smsSenderEnabled && !string.IsNullOrEmpty(phoneNumber))
                 {
-                    if (!phoneNumber.StartsWith("+86"))
+                    if (!phoneNumber.StartsWith("+"))
                     {
                         phoneNumber = "+86" + phoneNumber;
                     }
 
                     var message = new SmsMessage(phoneNumber, "placeholder");
                     message.Properties.Add("TemplateID", applicantTemplateId);
+                    message.Properties.Add(nameof(AbpTencentCloudCommonOptions), cloudCommonOptions);
+                    message.Properties.Add(nameof(AbpTencentCloudSmsOptions), smsOptions);
                     // The fourth and fifth values are the old end time and the new ExtendedTime,
                     // in that order. The template's placeholders must expect the old end first.
                     message.Properties.Add("TemplateParamSet", new string[] { applicantFullName!, eventData.Reason, eventData.LeaveTypeLocalizedName!, eventData.EndTime.ToString("MM/dd HH:mm"), eventData.ExtendedTime.ToString("MM/dd HH:mm"), eventData.DurationLocalizedName! });
@@ -284,7 +290,7 @@ public class QCloudLeaveSmsSender :
                 {
                     for (int i = 0; i < contactPeoplePhoneNumbers.Count; i++)
                     {
-                        if (!contactPeoplePhoneNumbers[i].StartsWith("+86"))
+                        if (!contactPeoplePhoneNumbers[i].StartsWith("+"))
                             contactPeoplePhoneNumbers[i] = "+86" + contactPeoplePhoneNumbers[i];
                     }
 
@@ -293,6 +299,8 @@ public class QCloudLeaveSmsSender :
                         //发给主联系人
                         var message = new SmsMessage(contactPersonPhoneNumber, "placeholder");
                         message.Properties.Add("TemplateID", toContactsTemplateId);
+                        message.Properties.Add(nameof(AbpTencentCloudCommonOptions), cloudCommonOptions);
+                        message.Properties.Add(nameof(AbpTencentCloudSmsOptions), smsOptions);
                         message.Properties.Add("TemplateParamSet", new string[] { applicantFullName!, eventData.Reason, eventData.LeaveTypeLocalizedName!, eventData.EndTime.ToString("MM/dd HH:mm"), eventData.ExtendedTime.ToString("MM/dd HH:mm"), eventData.DurationLocalizedName! });
 
                         await _smsSender.SendAsync(message);
@@ -362,13 +370,15 @@ public class QCloudLeaveSmsSender :
                 var applicantTemplateId = await _settingProvider.GetOrNullAsync("School.SmsSender.Leave.CompletedToApplicantTemplatedId");
                 if (smsSenderEnabled && !string.IsNullOrEmpty(phoneNumber))
                 {
-                    if (!phoneNumber.StartsWith("+86"))
+                    if (!phoneNumber.StartsWith("+"))
                     {
                         phoneNumber = "+86" + phoneNumber;
                     }
 
                     var message = new SmsMessage(phoneNumber, "placeholder");
                     message.Properties.Add("TemplateID", applicantTemplateId);
+                    message.Properties.Add(nameof(AbpTencentCloudCommonOptions), cloudCommonOptions);
+                    message.Properties.Add(nameof(AbpTencentCloudSmsOptions), smsOptions);
                     // The applicant template takes six values, including the leave Number, and
                     // ends with the actual duration rather than the planned one.
                     message.Properties.Add("TemplateParamSet", new string[] { applicantFullName!, eventData.Number, eventData.Reason, eventData.LeaveTypeLocalizedName!, eventData.CompletedTime.ToString("MM/dd HH:mm"), eventData.ActualDurationLocalizedName! });
@@ -383,7 +393,7 @@ public class QCloudLeaveSmsSender :
                 {
                     for (int i = 0; i < contactPeoplePhoneNumbers.Count; i++)
                     {
-                        if (!contactPeoplePhoneNumbers[i].StartsWith("+86"))
+                        if (!contactPeoplePhoneNumbers[i].StartsWith("+"))
                             contactPeoplePhoneNumbers[i] = "+86" + contactPeoplePhoneNumbers[i];
                     }
 
@@ -392,6 +402,8 @@ public class QCloudLeaveSmsSender :
                         //发给主联系人
                         var message = new SmsMessage(contactPersonPhoneNumber, "placeholder");
                         message.Properties.Add("TemplateID", toContactsTemplateId);
+                        message.Properties.Add(nameof(AbpTencentCloudCommonOptions), cloudCommonOptions);
+                        message.Properties.Add(nameof(AbpTencentCloudSmsOptions), smsOptions);
                         // The contacts template takes five values in a different order: name,
                         // completed time, reason, type, actual duration. It has no leave number,
                         // so it cannot share the applicant template.
@@ -413,31 +425,31 @@ public class QCloudLeaveSmsSender :
     {
         using (var unitOfWork = _unitOfWorkManager.Begin(true))
         {
-            //override our secrets to get from the setting table.
-            string? secretId = await _settingProvider.GetOrNullAsync("Sms.TencentCloud.DefaultSecretId");
-            string? secretKey = await _settingProvider.GetOrNullAsync("Sms.TencentCloud.DefaultSecretKey");
-            string? appid = await _settingProvider.GetOrNullAsync("Sms.TencentCloud.DefaultSmsSdkAppid");
-            string? sign = await _settingProvider.GetOrNullAsync("Sms.TencentCloud.DefaultSign");
-            var cloudCommonOptions = new AbpTencentCloudCommonOptions();
-            if (!string.IsNullOrEmpty(secretId))
-                cloudCommonOptions.SecretId = secretId;
-            if (!string.IsNullOrEmpty(secretKey))
-                cloudCommonOptions.SecretKey = secretKey;
-            var smsOptions = new AbpTencentCloudSmsOptions();
-            if (!string.IsNullOrEmpty(appid))
-                smsOptions.DefaultSmsSdkAppid = appid;
-            if (!string.IsNullOrEmpty(sign))
-                smsOptions.DefaultSign = sign;
-
-            // These two values are read before the tenant switch below, so they resolve in
-            // whatever tenant context the handler started in. They are passed to the template as
-            // raw strings without any parsing.
-            string? deductPointHours = await _settingProvider.GetOrNullAsync("School.RewardPoints.Leave.OverdueLeaveDeductPoints_Hours");
-            string? deductPoints = await _settingProvider.GetOrNullAsync("School.RewardPoints.Leave.OverdueLeaveDeductPoints_Points");
-
             //实际项目中，确认开启租户模式后可使用
             using (_currentTenant.Change(eventData.TenantId))
             {
+                //override our secrets to get from the setting table.
+                string? secretId = await _settingProvider.GetOrNullAsync("Sms.TencentCloud.DefaultSecretId");
+                string? secretKey = await _settingProvider.GetOrNullAsync("Sms.TencentCloud.DefaultSecretKey");
+                string? appid = await _settingProvider.GetOrNullAsync("Sms.TencentCloud.DefaultSmsSdkAppid");
+                string? sign = await _settingProvider.GetOrNullAsync("Sms.TencentCloud.DefaultSign");
+                var cloudCommonOptions = new AbpTencentCloudCommonOptions();
+                if (!string.IsNullOrEmpty(secretId))
+                    cloudCommonOptions.SecretId = secretId;
+                if (!string.IsNullOrEmpty(secretKey))
+                    cloudCommonOptions.SecretKey = secretKey;
+                var smsOptions = new AbpTencentCloudSmsOptions();
+                if (!string.IsNullOrEmpty(appid))
+                    smsOptions.DefaultSmsSdkAppid = appid;
+                if (!string.IsNullOrEmpty(sign))
+                    smsOptions.DefaultSign = sign;
+
+                // These two values are read inside the tenant switch, so they resolve for
+                // eventData.TenantId. They are passed to the template as raw strings without any
+                // parsing.
+                string? deductPointHours = await _settingProvider.GetOrNullAsync("School.RewardPoints.Leave.OverdueLeaveDeductPoints_Hours");
+                string? deductPoints = await _settingProvider.GetOrNullAsync("School.RewardPoints.Leave.OverdueLeaveDeductPoints_Points");
+
                 string phoneNumber = string.Empty;
                 string applicantFullName = string.Empty;
                 var approverPhoneNumbers = new List<string>();
@@ -509,13 +521,15 @@ public class QCloudLeaveSmsSender :
                     // though the event was raised.
                     if (!eventData.ClosedTime.HasValue)
                     {
-                        if (!phoneNumber.StartsWith("+86"))
+                        if (!phoneNumber.StartsWith("+"))
                         {
                             phoneNumber = "+86" + phoneNumber;
                         }
 
                         var message = new SmsMessage(phoneNumber, "placeholder");
                         message.Properties.Add("TemplateID", applicantTemplateId);
+                        message.Properties.Add(nameof(AbpTencentCloudCommonOptions), cloudCommonOptions);
+                        message.Properties.Add(nameof(AbpTencentCloudSmsOptions), smsOptions);
                         // Parameters are name, reason, end time, hours and points. A null setting
                         // value is passed through as a null entry in the array.
                         message.Properties.Add("TemplateParamSet", new string[] { applicantFullName!, eventData.Reason, eventData.EndTime.ToString("MM/dd HH:mm"), deductPointHours!, deductPoints! });
@@ -535,7 +549,7 @@ public class QCloudLeaveSmsSender :
                     {
                         for (int i = 0; i < approverPhoneNumbers.Count; i++)
                         {
-                            if (!approverPhoneNumbers[i].StartsWith("+86"))
+                            if (!approverPhoneNumbers[i].StartsWith("+"))
                                 approverPhoneNumbers[i] = "+86" + approverPhoneNumbers[i];
                         }
 
@@ -544,6 +558,8 @@ public class QCloudLeaveSmsSender :
                             //发给审批老师
                             var message = new SmsMessage(approverPhoneNumber, "placeholder");
                             message.Properties.Add("TemplateID", toApproversTemplateId);
+                            message.Properties.Add(nameof(AbpTencentCloudCommonOptions), cloudCommonOptions);
+                            message.Properties.Add(nameof(AbpTencentCloudSmsOptions), smsOptions);
                             // Approvers receive the same five values, in the same order, as the
                             // applicant.
                             message.Properties.Add("TemplateParamSet", new string[] { applicantFullName!, eventData.Reason, eventData.EndTime.ToString("MM/dd HH:mm"), deductPointHours!, deductPoints! });
@@ -566,25 +582,25 @@ public class QCloudLeaveSmsSender :
     {
         using (var unitOfWork = _unitOfWorkManager.Begin(true))
         {
-            //override our secrets to get from the setting table.
-            string? secretId = await _settingProvider.GetOrNullAsync("Sms.TencentCloud.DefaultSecretId");
-            string? secretKey = await _settingProvider.GetOrNullAsync("Sms.TencentCloud.DefaultSecretKey");
-            string? appid = await _settingProvider.GetOrNullAsync("Sms.TencentCloud.DefaultSmsSdkAppid");
-            string? sign = await _settingProvider.GetOrNullAsync("Sms.TencentCloud.DefaultSign");
-            var cloudCommonOptions = new AbpTencentCloudCommonOptions();
-            if (!string.IsNullOrEmpty(secretId))
-                cloudCommonOptions.SecretId = secretId;
-            if (!string.IsNullOrEmpty(secretKey))
-                cloudCommonOptions.SecretKey = secretKey;
-            var smsOptions = new AbpTencentCloudSmsOptions();
-            if (!string.IsNullOrEmpty(appid))
-                smsOptions.DefaultSmsSdkAppid = appid;
-            if (!string.IsNullOrEmpty(sign))
-                smsOptions.DefaultSign = sign;
-
             //实际项目中，确认开启租户模式后可使用
             using (_currentTenant.Change(eventData.TenantId))
             {
+                //override our secrets to get from the setting table.
+                string? secretId = await _settingProvider.GetOrNullAsync("Sms.TencentCloud.DefaultSecretId");
+                string? secretKey = await _settingProvider.GetOrNullAsync("Sms.TencentCloud.DefaultSecretKey");
+                string? appid = await _settingProvider.GetOrNullAsync("Sms.TencentCloud.DefaultSmsSdkAppid");
+                string? sign = await _settingProvider.GetOrNullAsync("Sms.TencentCloud.DefaultSign");
+                var cloudCommonOptions = new AbpTencentCloudCommonOptions();
+                if (!string.IsNullOrEmpty(secretId))
+                    cloudCommonOptions.SecretId = secretId;
+                if (!string.IsNullOrEmpty(secretKey))
+                    cloudCommonOptions.SecretKey = secretKey;
+                var smsOptions = new AbpTencentCloudSmsOptions();
+                if (!string.IsNullOrEmpty(appid))
+                    smsOptions.DefaultSmsSdkAppid = appid;
+                if (!string.IsNullOrEmpty(sign))
+                    smsOptions.DefaultSign = sign;
+
                 string phoneNumber = string.Empty;
                 string applicantFullName = string.Empty;
                 // Only the applicant is notified before a leave becomes overdue; contacts and
@@ -606,13 +622,15 @@ public class QCloudLeaveSmsSender :
                     // A leave that closes before its end time gets no warning.
                     if (!eventData.ClosedTime.HasValue)
                     {
-                        if (!phoneNumber.StartsWith("+86"))
+                        if (!phoneNumber.StartsWith("+"))
                         {
                             phoneNumber = "+86" + phoneNumber;
                         }
 
                         var message = new SmsMessage(phoneNumber, "placeholder");
                         message.Properties.Add("TemplateID", applicantTemplateId);
+                        message.Properties.Add(nameof(AbpTencentCloudCommonOptions), cloudCommonOptions);
+                        message.Properties.Add(nameof(AbpTencentCloudSmsOptions), smsOptions);
                         // Here the times come before the reason: name, begin, end, reason, type,
                         // duration. This order differs from the created template.
                         message.Properties.Add("TemplateParamSet", new string[] { applicantFullName!, eventData.BeginTime.ToString("MM/dd HH:mm"), eventData.EndTime.ToString("MM/dd HH:mm"), eventData.Reason!, eventData.LeaveTypeLocalizedName!, eventData.DurationLocalizedName! });

@@ -144,8 +144,8 @@ namespace Zaltavan.School.Notifications
                     if (smsSenderEnabled && !string.IsNullOrEmpty(phoneNumber))
                     {
                         // Numbers without a country code are assumed to be mainland China; a
-                        // number already starting with "+86" is left as it is.
-                        if (!phoneNumber.StartsWith("+86"))
+                        // number already starting with "+" and its country code is left as it is.
+                        if (!phoneNumber.StartsWith("+"))
                         {
                             phoneNumber = "+86" + phoneNumber;
                         }

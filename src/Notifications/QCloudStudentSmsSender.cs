@@ -108,8 +108,8 @@ namespace Zaltavan.School.Notifications
                 // switch and a phone number.
                 if (smsSenderEnabled && !string.IsNullOrEmpty(phoneNumber) && eventData.IsSendSms)
                 {
-                    // A bare number gets "+86" in front of it; one that already has it keeps it.
-                    if (!phoneNumber.StartsWith("+86"))
+                    // A bare number gets "+86" in front of it; one with a "+" country code keeps it.
+                    if (!phoneNumber.StartsWith("+"))
                     {
                         phoneNumber = "+86" + phoneNumber;
                     }
@@ -187,7 +187,7 @@ namespace Zaltavan.School.Notifications
                 // event asks for it.
                 if (smsSenderEnabled && !string.IsNullOrEmpty(phoneNumber) && eventData.IsSendSms)
                 {
-                    if (!phoneNumber.StartsWith("+86"))
+                    if (!phoneNumber.StartsWith("+"))
                     {
                         phoneNumber = "+86" + phoneNumber;
                     }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Volo.Abp.Identity;
 using Xunit;
@@ -62,6 +63,8 @@ public class LeaveEventTests
         Assert.Equal(new[] { "945616|" + args }, _fixture.Sms(student.PhoneNumber));
         Assert.Equal(new[] { "184954|" + args }, _fixture.Sms(parent));
         Assert.Empty(_fixture.Sms(secondary));
+        // The app id and signature come from the settings (their defaults here), not the module's options.
+        Assert.EndsWith("\tYOUR_SMS_SDK_APP_ID\t星河学苑", _fixture.OutboxLines(parent).Single());
     }
 
     [Theory]
