@@ -29,24 +29,23 @@ public class ApprovalManagerTests : ManagerTestBase
     public async Task Daily_serial_numbers_continue_todays_newest_and_restart_on_a_new_day(bool leaveSchool)
     {
         var today = Now.ToString("yyyyMMdd");
-        Task<string> NewNumber() => leaveSchool
-            ? Call<ILeaveSchoolManager, string>(m => m.GetNewSerialNumberAsync(TenantId))
-            : Call<ILeaveManager, string>(m => m.GetNewSerialNumberAsync(TenantId));
+        // Asked for the test's tenant, from a unit of work of the caller's tenant.
+        Task<string> NewNumber(Guid? callerTenantId) => Fixture.WithUnitOfWorkAsync(callerTenantId, sp => leaveSchool
+            ? sp.GetRequiredService<ILeaveSchoolManager>().GetNewSerialNumberAsync(TenantId)
+            : sp.GetRequiredService<ILeaveManager>().GetNewSerialNumberAsync(TenantId));
         Task Add(string number, DateTime created) => InUow(sp => leaveSchool
             ? Insert(sp, NewLeaveSchool(number), created)
             : Insert(sp, NewLeave(number), created));
 
-        Assert.Equal(today + "0001", await NewNumber());
+        Assert.Equal(today + "0001", await NewNumber(TenantId));
         await Add(Now.AddDays(-1).ToString("yyyyMMdd") + "0099", Now.AddDays(-1));
-        Assert.Equal(today + "0001", await NewNumber());
+        Assert.Equal(today + "0001", await NewNumber(TenantId));
 
         await Add(today + "0050", Now.AddSeconds(-2));
         await Add(today + "0041", Now.AddSeconds(-1));
-        Assert.Equal(today + "0042", await NewNumber());
+        Assert.Equal(today + "0042", await NewNumber(TenantId));
         // The given tenant counts, not the caller's (here the host).
-        Assert.Equal(today + "0042", await Fixture.WithUnitOfWorkAsync(null, sp => leaveSchool
-            ? sp.GetRequiredService<ILeaveSchoolManager>().GetNewSerialNumberAsync(TenantId)
-            : sp.GetRequiredService<ILeaveManager>().GetNewSerialNumberAsync(TenantId)));
+        Assert.Equal(today + "0042", await NewNumber(null));
     }
 
     [Fact]
