@@ -64,7 +64,7 @@ public class QCloudLeaveSmsSender :
         IUnitOfWorkManager unitOfWorkManager,
         ISettingProvider settingProvider,
         ISmsSender smsSender,
-        ILogger<QCloudStudentSmsSender> logger)
+        ILogger<QCloudLeaveSmsSender> logger)
     {
         _studentRepository = studentRepository;
         _contactPersonRepository = contactPersonRepository;
