@@ -96,19 +96,19 @@ public class LeaveSchoolRelevanceUpdater : IDistributedEventHandler<LeaveSchoolC
                 // Only the most recently created bed row for this user is freed; older rows with
                 // the same UserId are left as they are.
                 query = query.OrderByDescending(x => x.CreationTime);
-                var res = await _asyncExecuter.FirstOrDefaultAsync(query);
-                if (res is not null)
+                var bunk = await _asyncExecuter.FirstOrDefaultAsync(query);
+                if (bunk is not null)
                 {
                     // Clears every occupant link and both times so the bed no longer points at the
                     // leaving student.
-                    res.CheckinTime = null;
-                    res.CheckoutTime = null;
-                    res.State = BunkStatus.InUse;
-                    res.UserId = null;
-                    res.StudentId = null;
-                    res.StaffId = null;
+                    bunk.CheckinTime = null;
+                    bunk.CheckoutTime = null;
+                    bunk.State = BunkStatus.InUse;
+                    bunk.UserId = null;
+                    bunk.StudentId = null;
+                    bunk.StaffId = null;
 
-                    await _bunkRepository.UpdateAsync(res);
+                    await _bunkRepository.UpdateAsync(bunk);
                 }
             }
         }
@@ -156,17 +156,17 @@ public class LeaveSchoolRelevanceUpdater : IDistributedEventHandler<LeaveSchoolC
             {
                 var query = (await _bunkRepository.GetQueryableAsync()).Where(x => x.UserId == student.AppUserId.Value);
                 query = query.OrderByDescending(x => x.CreationTime);
-                var res = await _asyncExecuter.FirstOrDefaultAsync(query);
-                if (res is not null)
+                var bunk = await _asyncExecuter.FirstOrDefaultAsync(query);
+                if (bunk is not null)
                 {
-                    res.CheckinTime = null;
-                    res.CheckoutTime = null;
-                    res.State = BunkStatus.InUse;
-                    res.UserId = null;
-                    res.StudentId = null;
-                    res.StaffId = null;
+                    bunk.CheckinTime = null;
+                    bunk.CheckoutTime = null;
+                    bunk.State = BunkStatus.InUse;
+                    bunk.UserId = null;
+                    bunk.StudentId = null;
+                    bunk.StaffId = null;
 
-                    await _bunkRepository.UpdateAsync(res);
+                    await _bunkRepository.UpdateAsync(bunk);
                 }
             }
         }
