@@ -128,10 +128,10 @@ namespace Zaltavan.School.Notifications
                     if (eventData.UserId != null)
                     {
                         var queryable = (await _studentRepository.GetQueryableAsync()).Where(s => s.AppUserId == eventData.UserId);
-                        var queryResult = await _asyncExecuter.FirstOrDefaultAsync(queryable);
-                        phoneNumber = queryResult?.PhoneNumber;
-                        studentFullName = queryResult?.FullName;
-                        studentNumber = queryResult?.SerialNumber;
+                        var student = await _asyncExecuter.FirstOrDefaultAsync(queryable);
+                        phoneNumber = student?.PhoneNumber;
+                        studentFullName = student?.FullName;
+                        studentNumber = student?.SerialNumber;
                         if (string.IsNullOrEmpty(studentNumber))
                         {
                             // The template always receives a student number, so a missing serial
