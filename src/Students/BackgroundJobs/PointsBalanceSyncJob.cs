@@ -88,9 +88,9 @@ namespace Zaltavan.School.Students.BackgroundJobs
                     // memory grows with the tenant's student count.
                     queryable = queryable.Where(x => x.AppUserId.HasValue && x.IsActive == true);
 
-                    var activingStudents = await _asyncExecuter.ToListAsync(queryable);
+                    var activeStudents = await _asyncExecuter.ToListAsync(queryable);
 
-                    foreach (var curStudent in activingStudents)
+                    foreach (var curStudent in activeStudents)
                     {
                         if (curStudent.AppUserId.HasValue)
                         {
@@ -105,9 +105,9 @@ namespace Zaltavan.School.Students.BackgroundJobs
 
                     // The update is skipped for an empty list. True requests an immediate save
                     // within this unit of work.
-                    if (activingStudents.Count > 0)
+                    if (activeStudents.Count > 0)
                     {
-                       await _studentRepository.UpdateManyAsync(activingStudents, true);
+                       await _studentRepository.UpdateManyAsync(activeStudents, true);
                     }
                 }
 
