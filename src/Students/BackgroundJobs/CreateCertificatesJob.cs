@@ -101,12 +101,12 @@ namespace Zaltavan.School.Students.BackgroundJobs
 
                     // The batch name is used as a folder name, so it is checked below to keep it
                     // inside the tenant's certificates folder.
-                    var curDate = args.BatchName;
+                    var batchName = args.BatchName;
                     // Jobs with no tenant write under "host", for example
                     // images/certificates/host/<batch>.
                     var tenantId = args.TenantId.HasValue ? args.TenantId.Value.ToString() : "host";
-                    var folderPath = $"{_appFolderOptions.ImagesFolder}/certificates/{tenantId}/{curDate}";
-                    var zipPath = $"{_appFolderOptions.ImagesFolder}/certificates/{tenantId}/{curDate}.zip";
+                    var folderPath = $"{_appFolderOptions.ImagesFolder}/certificates/{tenantId}/{batchName}";
+                    var zipPath = $"{_appFolderOptions.ImagesFolder}/certificates/{tenantId}/{batchName}.zip";
                     var certificatesFolder = $"{_appFolderOptions.ImagesFolder}/certificates/{tenantId}";
                     EnsureInsideFolder(certificatesFolder, folderPath);
                     EnsureInsideFolder(certificatesFolder, zipPath);
