@@ -297,36 +297,36 @@ namespace Zaltavan.School.Students.BackgroundJobs
             var stampPath = Path.Combine(_appFolderOptions.ImagesFolder, stampImage);
             using var img = Image.Load(certificatePath);
             Font font;
-            string sonFontFile;
+            string fontFile;
 
 
-            var font2 = SystemFonts.CreateFont("Microsoft YaHei", 11);
-            var wqyFontFile = Path.Combine(this._appFolderOptions.FontsFolder, "msyh.ttc");
+            var systemFont = SystemFonts.CreateFont("Microsoft YaHei", 11);
+            var yaHeiFontFile = Path.Combine(this._appFolderOptions.FontsFolder, "msyh.ttc");
 
             switch (args.CertificateType)
             {
                 case CertificateType.Graduation:
                     font = SystemFonts.CreateFont("Microsoft YaHei", 11);
-                    sonFontFile = Path.Combine(this._appFolderOptions.FontsFolder, "msyh.ttc");
+                    fontFile = Path.Combine(this._appFolderOptions.FontsFolder, "msyh.ttc");
                     break;
                 case CertificateType.Award:
                     font = SystemFonts.CreateFont("NSimSun", 12);
-                    sonFontFile = Path.Combine(this._appFolderOptions.FontsFolder, "simsun.ttc");
+                    fontFile = Path.Combine(this._appFolderOptions.FontsFolder, "simsun.ttc");
                     break;
                 case CertificateType.Others:
                     font = SystemFonts.CreateFont("NSimSun", 12);
-                    sonFontFile = Path.Combine(this._appFolderOptions.FontsFolder, "simsun.ttc");
+                    fontFile = Path.Combine(this._appFolderOptions.FontsFolder, "simsun.ttc");
                     break;
                 default:
                     font = SystemFonts.CreateFont("Microsoft YaHei", 11);
-                    sonFontFile = Path.Combine(this._appFolderOptions.FontsFolder, "msyh.ttc");
+                    fontFile = Path.Combine(this._appFolderOptions.FontsFolder, "msyh.ttc");
                     break;
             }
 
 
             var fontCollection = new FontCollection();
-            fontCollection.AddCollection(sonFontFile);
-            fontCollection.AddCollection(wqyFontFile);
+            fontCollection.AddCollection(fontFile);
+            fontCollection.AddCollection(yaHeiFontFile);
 
             // When the font files contain Microsoft YaHei, it replaces the font chosen above at
             // 11pt for every type. Only Award then switches to NSimSun, at 14pt bold.
@@ -398,9 +398,9 @@ namespace Zaltavan.School.Students.BackgroundJobs
                         waterMarkImg.Mutate(ctx => ctx.ApplyIssueDate(font,
                     issueDateString, Color.Black, 2700f));
 
-                        // Font2 is the system font, not the one loaded from file, so the serial
-                        // number keeps the system rendering.
-                        waterMarkImg.Mutate(ctx => ctx.ApplyScalingWaterMark(font2,
+                        // systemFont is not the one loaded from file, so the serial number keeps
+                        // the system rendering.
+                        waterMarkImg.Mutate(ctx => ctx.ApplyScalingWaterMark(systemFont,
                     certificateSerialNumber, Color.Black, 750f, wordWrap: false));
                         break;
                     case CertificateType.Others:
