@@ -39,7 +39,7 @@ namespace Zaltavan.School.Salaries
             IStaffAnnualCostRepository staffAnnualCostRepository,
             ICurrentTenant currentTenant,
             IAsyncQueryableExecuter asyncExecuter,
-            ILogger<SalaryAmountChangedUpdater> logger)
+            ILogger<StaffPayCostChangedUpdater> logger)
         {
             _staffPayStructureRepository = staffPayStructureRepository;
             _staffAnnualCostRepository = staffAnnualCostRepository;
