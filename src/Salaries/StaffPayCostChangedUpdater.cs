@@ -108,12 +108,12 @@ namespace Zaltavan.School.Salaries
                     {
                         var queryable = await _staffPayStructureRepository.GetQueryableAsync();
 
-                        var t = queryable
+                        var payStructureQuery = queryable
                             .Where(x => x.StaffId == staffAnnualCost.StaffId &&
                             x.BeginDate >= staffAnnualCost.StartDate &&
                             x.EndDate <= staffAnnualCost.EndDate);
 
-                        var staffPayStructures = await _asyncExecuter.ToListAsync(t);
+                        var staffPayStructures = await _asyncExecuter.ToListAsync(payStructureQuery);
 
                         if (staffPayStructures.Count > 0)
                         {
@@ -150,12 +150,12 @@ namespace Zaltavan.School.Salaries
                     {
                         var queryable = await _staffPayStructureRepository.GetQueryableAsync();
 
-                        var t = queryable
+                        var payStructureQuery = queryable
                             .Where(x => x.StaffId == staffAnnualCost.StaffId &&
                             x.BeginDate >= staffAnnualCost.StartDate &&
                             x.EndDate <= staffAnnualCost.EndDate);
 
-                        var staffPayStructures = await _asyncExecuter.ToListAsync(t);
+                        var staffPayStructures = await _asyncExecuter.ToListAsync(payStructureQuery);
 
                         if (staffPayStructures.Count > 0)
                         {
