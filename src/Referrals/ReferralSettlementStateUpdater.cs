@@ -68,7 +68,7 @@ public class ReferralSettlementStateUpdater :
             var cumulativeSettlementAmount = Math.Round(await _referralSettlementManager.GetReferralCumulativeSettlementAmountAsync(eventData.TenantId, eventData.ReferralId), magnitudeDecimalPlace);
             // Maximum equals BasicAmount × Point / 100; for example, 1000 × 15 / 100 = 150.0000.
             // Point goes through double before decimal, so the rounding removes float error.
-            var maximumSettlementAmount = Math.Round((decimal)(referral.BasicAmount * (decimal)(referral.Point / 100d)), magnitudeDecimalPlace);
+            var maximumSettlementAmount = Math.Round(referral.BasicAmount * (decimal)(referral.Point / 100d), magnitudeDecimalPlace);
             // A completed total strictly between zero and the maximum means the referral is partly
             // settled.
             if (cumulativeSettlementAmount > decimal.Zero && cumulativeSettlementAmount < maximumSettlementAmount)
@@ -104,7 +104,7 @@ public class ReferralSettlementStateUpdater :
         {
             var referral = await _referralRepository.GetAsync(eventData.ReferralId);
             var cumulativeSettlementAmount = Math.Round(await _referralSettlementManager.GetReferralCumulativeSettlementAmountAsync(eventData.TenantId, eventData.ReferralId), magnitudeDecimalPlace);
-            var maximumSettlementAmount = Math.Round((decimal)(referral.BasicAmount * (decimal)(referral.Point / 100d)), magnitudeDecimalPlace);
+            var maximumSettlementAmount = Math.Round(referral.BasicAmount * (decimal)(referral.Point / 100d), magnitudeDecimalPlace);
             if (cumulativeSettlementAmount > decimal.Zero && cumulativeSettlementAmount < maximumSettlementAmount)
             {
                 if (referral.SettlementState != SettlementStatus.Closed)
@@ -144,7 +144,7 @@ public class ReferralSettlementStateUpdater :
         {
             var referral = await _referralRepository.GetAsync(eventData.ReferralId);
             var cumulativeSettlementAmount = Math.Round(await _referralSettlementManager.GetReferralCumulativeSettlementAmountAsync(eventData.TenantId, eventData.ReferralId), magnitudeDecimalPlace);
-            var maximumSettlementAmount = Math.Round((decimal)(referral.BasicAmount * (decimal)(referral.Point / 100d)), magnitudeDecimalPlace);
+            var maximumSettlementAmount = Math.Round(referral.BasicAmount * (decimal)(referral.Point / 100d), magnitudeDecimalPlace);
             // If deletion brings the total down to zero, the referral goes back to NotSettled.
             if (cumulativeSettlementAmount > decimal.Zero && cumulativeSettlementAmount < maximumSettlementAmount)
             {
