@@ -65,11 +65,11 @@ public class ReferralSettlementManager : DomainService, IReferralSettlementManag
             // The newest settlement by creation time gives the last sequence used, across all
             // categories of the tenant.
             queryable = queryable.OrderByDescending(x => x.CreationTime);
-            var query = await AsyncExecuter.FirstOrDefaultAsync(queryable);
+            var lastSettlement = await AsyncExecuter.FirstOrDefaultAsync(queryable);
 
-            if (query is not null)
+            if (lastSettlement is not null)
             {
-                var sn = query.SettlementNumber;
+                var sn = lastSettlement.SettlementNumber;
                 if (!string.IsNullOrEmpty(sn))
                 {
                     // The last 7 characters hold the sequence; a number shorter than 7 characters
@@ -141,10 +141,10 @@ public class ReferralSettlementManager : DomainService, IReferralSettlementManag
             var queryable = await _referralSettlementRepository.GetQueryableAsync();
             // Only settlements with PaymentStatus.Completed count toward the settled total.
             queryable = queryable.Where(x => x.ReferralId == referralId && x.PaymentState == PaymentStatus.Completed);
-            var query = await AsyncExecuter.SumAsync(queryable, x => x.SettlementAmount);
+            var settledAmount = await AsyncExecuter.SumAsync(queryable, x => x.SettlementAmount);
 
             // The sum can be null when no rows match, which maps to zero.
-            return query != null ? (decimal)query : decimal.Zero;
+            return settledAmount != null ? (decimal)settledAmount : decimal.Zero;
         }
     }
 }
