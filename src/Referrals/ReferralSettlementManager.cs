@@ -51,7 +51,7 @@ public class ReferralSettlementManager : DomainService, IReferralSettlementManag
             {
                 throw new UserFriendlyException("There is no referral category with id " + referralCategoryId);
             }
-            string categoryCode = referralCategory?.Code ?? null;
+            string categoryCode = referralCategory.Code;
             // Year padded to 4 digits and month to 2, so the date part is always 6 characters
             // long.
             string datePrefix = CommonHelper.FillZero(Clock.Now.Year, 4) + CommonHelper.FillZero(Clock.Now.Month, 2);
