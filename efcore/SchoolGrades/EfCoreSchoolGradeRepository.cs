@@ -20,8 +20,8 @@ public class EfCoreSchoolGradeRepository : EfCoreRepository<SchoolDbContext, Sch
 
     public virtual async Task DeleteAllAsync(string? filterText = null, string? name = null, string? description = null, string? stage = null, string? group = null, int? processSequenceMin = null, int? processSequenceMax = null, CancellationToken cancellationToken = default)
     {
-        var grades = await ApplyFilter(await GetQueryableAsync(), filterText, name, description, stage, group, processSequenceMin, processSequenceMax).ToListAsync(cancellationToken);
-        await DeleteManyAsync(grades, cancellationToken: cancellationToken);
+        var schoolGrades = await ApplyFilter(await GetQueryableAsync(), filterText, name, description, stage, group, processSequenceMin, processSequenceMax).ToListAsync(cancellationToken);
+        await DeleteManyAsync(schoolGrades, cancellationToken: cancellationToken);
     }
 
     public virtual async Task<List<SchoolGrade>> GetListAsync(string? filterText = null, string? name = null, string? description = null, string? stage = null, string? group = null, int? processSequenceMin = null, int? processSequenceMax = null, string? sorting = null, int maxResultCount = int.MaxValue, int skipCount = 0, CancellationToken cancellationToken = default)
